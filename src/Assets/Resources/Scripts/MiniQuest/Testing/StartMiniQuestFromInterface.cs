@@ -1,0 +1,21 @@
+using Assets.Resources.Scripts.Controls;
+using JetBrains.Annotations;
+using UnityEngine;
+
+namespace Assets.Resources.Scripts.MiniQuest.Testing
+{
+    public class StartMiniQuestFromInterface : MonoBehaviour
+    {
+        public string questName;
+
+        [UsedImplicitly]
+        private void Start()
+        {
+            // Throws if the catalog returns no quest for the name; the name is stored as the
+            // questName scene parameter.
+            var nameQuest = MiniQuestCatalog.instance.getMiniQuest(questName).name;
+            SceneControl.setStringParam("questName", nameQuest);
+            SceneControl.pauseGameWithScene(TScenes.QuestScene);
+        }
+    }
+}
