@@ -1,0 +1,14 @@
+// Stand-in for Unity's engine (UnityEngine): an operation that finishes later. A coroutine that
+// yields one is resumed by the frame loop once isDone is true.
+namespace UnityEngine {
+    public class YieldInstruction {
+    }
+
+    public class AsyncOperation : YieldInstruction {
+        public virtual bool isDone { get; protected internal set; }
+
+        public float progress {
+            get { return isDone ? 1f : 0f; }
+        }
+    }
+}
