@@ -4,7 +4,6 @@ using Assets.Resources.Scripts.GameObjects.InterfaceObjects;
 using Assets.Resources.Scripts.GameObjects.InterfaceShortScripts;
 using Assets.Resources.Scripts.GameObjects.Shop;
 using Assets.Resources.Scripts.MiniQuest;
-using Assets.Resources.Scripts.ModelDAO.Save.Data;
 using Assets.Resources.Scripts.SaveLoad;
 using Assets.Resources.Scripts.Sources;
 using Assets.Resources.Scripts.Utils;

@@ -25,8 +25,8 @@ namespace CompleteProject
 
 			// The sprites load only here. A pageClicked call before Start would assign null
 			// sprites.
-			selected = Resources.Load<Sprite>(PATH_SELECTED_IMAGE);
-			normal = Resources.Load<Sprite> (PATH_DEFAULT_IMAGE);
+			selected = UnityEngine.Resources.Load<Sprite>(PATH_SELECTED_IMAGE);
+			normal = UnityEngine.Resources.Load<Sprite> (PATH_DEFAULT_IMAGE);
 
 			// Each page needs children named "Tab" (with Button, Image and RectTransform), "Text"
 			// and "Panel". Find returns null for a missing child, and the next call throws.

@@ -35,7 +35,7 @@ namespace Resources.Scripts.SaveLoad
         {
             // Nothing happens unless the paused scene is the main scene, because the confirm
             // action resumes that scene.
-            if (SceneControl.pausingScene == SceneEnum.MAIN_SCENE)
+            if (SceneControl.pausingScene == TScenes.QuestScene)
             {
                 MessageControl.showDialog("Вернуться в меню", "Вы уверены что хотите сбросить текущий прогресс и вернуться в главное меню? (внимание - чернила не возвращаются. Если хотите продолжить квест с текущим прогрессом позже, просто сверните игру)", delegate
                 {

@@ -8,6 +8,7 @@ namespace Resources.Scripts.Server
         /// </summary>
         public static long HTTP_OK = 200;
         
-        public static readonly string SERVER_URL = "http://game-server.example:8080";
+        public static readonly string SERVER_URL =
+            System.Environment.GetEnvironmentVariable("GAME_SERVER_URL") ?? "http://game-server.example:8080";
     }
 }

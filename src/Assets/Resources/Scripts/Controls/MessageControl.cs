@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using TMPro;
 using Assets.Resources.Scripts.Utils;
 using Resources.Scripts.Server.Analytics;
-using Assets.Resources.Scripts.Modals;
 
 namespace Assets.Resources.Scripts.Controls
 {

@@ -40,7 +40,7 @@ namespace Assets.Resources.Scripts.GameObjects {
 			// description are looked up by the new name.
 			if (name == "Игра в \"кошки-мышки\"") {
 				name = "Игра в Кошки-Мышки";
-				GameControl.addInk(amount: 3, writeByLog: true);
+				GameControl.addInk(number: 3, ignoreLimit: true);
 				attempts = 0;
 				MessageControl.showMessage("Вы получили подарок +3 чернила. Приносим свои извинения за возникшие проблемы с квестом \"Кошки-Мышки\"");
 			}
@@ -277,7 +277,7 @@ namespace Assets.Resources.Scripts.GameObjects {
 					// Replays of a passed quest cost no ink and leave attempts unchanged, so their
 					// score stays fixed.
 					if (!isPassed) {
-						GameControl.addInk(amount: -1, writeByLog: false);
+						GameControl.addInk(number: -1, ignoreLimit: false);
 						// The count stops growing once it passes 10, so attempts tops out at 11
 						// and the score formula never sees larger values.
 						if (attempts <= 10) {
@@ -296,7 +296,7 @@ namespace Assets.Resources.Scripts.GameObjects {
 					SceneControl.setItemList(startItems);
 					SceneControl.setStringParam(SceneParameterEnum.questNumber, i.ToString());
 					SceneControl.setStringParam(SceneParameterEnum.questName, name);
-					SceneControl.setStringParam(SceneParameterEnum.passedSteps);
+					SceneControl.setStringParam(SceneParameterEnum.passedSteps, "");
 					SceneControl.pauseGameWithScene(TScenes.QuestScene, callback);
 					return;
 				}
@@ -382,7 +382,7 @@ namespace Assets.Resources.Scripts.GameObjects {
 					// failed run does not count against the score. If attempts was already past 10
 					// and not incremented, this still lowers it by one.
 					attempts = attempts - 1;
-					GameControl.addInk(amount: 1, writeByLog: true);
+					GameControl.addInk(number: 1, ignoreLimit: true);
 					int type = 15;
 					IDictionary<string, string> param = new Dictionary<string, string>();
 					param.Add("questName", name);

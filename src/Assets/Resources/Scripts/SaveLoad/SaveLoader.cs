@@ -2,7 +2,6 @@ using Assets.Resources.Scripts.GameObjects;
 using Assets.Resources.Scripts.GameObjects.DeserializeClasses;
 using Assets.Resources.Scripts.GameObjects.DeserializeClasses.till213;
 using Assets.Resources.Scripts.GameObjects.InterfaceShortScripts;
-using Assets.Resources.Scripts.GameObjects.Memory;
 using Assets.Resources.Scripts.GameObjects.Shop;
 using Assets.Resources.Scripts.MiniQuest;
 using Assets.Resources.Scripts.Sources;

@@ -4,12 +4,7 @@ using System.Runtime.Serialization.Formatters.Binary;
 using UnityEngine;
 using Assets.Resources.Scripts.GameObjects.InterfaceShortScripts;
 using Assets.Resources.Scripts.Sources;
-using Assets.Resources.Scripts.Storage.Memory.StorageEntities;
 using Assets.Resources.Scripts.Controls;
-using Assets.Resources.Scripts.GameObjects.Memory;
-using Assets.Resources.Scripts.Storage.Memory;
-using Assets.Resources.Scripts.Storage.Memory.ScenarioEntities;
-using Assets.Resources.Scripts.Storage.Memory.SceneEntities;
 using Assets.Resources.Scripts.Utils;
 
 namespace Assets.Resources.Scripts.SaveLoad

@@ -7,5 +7,6 @@ namespace Resources.Scripts.Server.Analytics {
         INK,
         TIME,
         MONEY,
+        ITEM,
     }
 }

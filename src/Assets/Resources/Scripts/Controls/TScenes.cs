@@ -1,0 +1,14 @@
+namespace Assets.Resources.Scripts.Controls {
+    /// <summary>
+    /// Scenes by name: SceneControl loads and unloads a scene by the member name.
+    /// </summary>
+    public enum TScenes {
+        Nothing,
+        ScenarioScene,
+        GameScene,
+        QuestScene,
+        ShopScene,
+        RatingScene,
+        StartQuestScene,
+    }
+}
