@@ -273,7 +273,7 @@ namespace CompleteProject
 
 		/// <summary>
 		/// The purchaser flag is saved before any credit. Money is credited only when pausingScene
-		/// is ShopScene or GameScene. In any other scene the flag and the analytics event still
+		/// is ShopScene or QuestScene. In any other scene the flag and the analytics event still
 		/// happen, but nothing is credited.
 		/// </summary>
 		void giveMoney(int num)
@@ -285,7 +285,7 @@ namespace CompleteProject
 				ShopControl.updateMoneyText();
 
 			}
-			else if (SceneControl.pausingScene == TScenes.GameScene)
+			else if (SceneControl.pausingScene == TScenes.QuestScene)
 			{
 				GameControl.addMoney(num);
 				MQR.instance.showContinueQuestOffer(false);

@@ -33,8 +33,8 @@ namespace Resources.Scripts.SaveLoad
 
         private void backButtonClicked()
         {
-            // Nothing happens unless the paused scene is the main scene, because the confirm
-            // action resumes that scene.
+            // Nothing happens unless the paused scene is the quest scene, because the confirm
+            // action leaves it for the main scene.
             if (SceneControl.pausingScene == TScenes.QuestScene)
             {
                 MessageControl.showDialog("Вернуться в меню", "Вы уверены что хотите сбросить текущий прогресс и вернуться в главное меню? (внимание - чернила не возвращаются. Если хотите продолжить квест с текущим прогрессом позже, просто сверните игру)", delegate

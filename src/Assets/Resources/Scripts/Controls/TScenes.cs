@@ -5,7 +5,6 @@ namespace Assets.Resources.Scripts.Controls {
     public enum TScenes {
         Nothing,
         ScenarioScene,
-        GameScene,
         QuestScene,
         ShopScene,
         RatingScene,

@@ -296,7 +296,7 @@ namespace Assets.Resources.Scripts.GameObjects {
 					SceneControl.setItemList(startItems);
 					SceneControl.setStringParam(SceneParameterEnum.questNumber, i.ToString());
 					SceneControl.setStringParam(SceneParameterEnum.questName, name);
-					SceneControl.setStringParam(SceneParameterEnum.passedSteps, "");
+					SceneControl.setStringParam(SceneParameterEnum.passedSteps, null);
 					SceneControl.pauseGameWithScene(TScenes.QuestScene, callback);
 					return;
 				}
