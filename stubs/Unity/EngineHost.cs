@@ -34,6 +34,7 @@
 //                          the IPointerClickHandler scripts of the object (or its nearest parent
 //                          with some), after a frame with the mouse button down on it
 //   key <KeyCode>          the key is down for one frame (e.g. key Escape)
+//   type <object> <text>   the keyboard: sets the text of the object's InputField, else its Text
 //   wait <seconds>         runs frames for that much game time
 //   focus false|true       OnApplicationFocus / OnApplicationPause to every live script
 //   quit                   OnApplicationQuit to every live script, then the loop ends
@@ -189,6 +190,16 @@ namespace UnityEngine {
                 case "tap":
                     int space = rest.LastIndexOf(' ');
                     tap(rest.Substring(0, space), int.Parse(rest.Substring(space + 1)));
+                    break;
+                case "type":
+                    string[] typed = rest.Split(' ', 2);
+                    GameObject field = GameObject.Find(typed[0]);
+                    string value = typed.Length > 1 ? typed[1] : "";
+                    if (field.components.OfType<InputField>().FirstOrDefault() is InputField inputField) {
+                        inputField.text = value;
+                    } else {
+                        field.GetComponent<Text>().text = value;
+                    }
                     break;
                 case "key":
                     Input.nextKeys.Add(Enum.Parse<KeyCode>(rest, true));
