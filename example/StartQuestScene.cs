@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public static partial class Program {
+    private static void registerStartQuestScene() {
+    }
+}

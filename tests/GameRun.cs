@@ -1,0 +1,45 @@
+using System.Diagnostics;
+using System.Text;
+
+/// <summary>
+/// Runs the start (StoryGame.dll) as the player runs it: a data folder, commands on standard
+/// input, the screen on standard output; frames take no real time (FRAME_LOOP_FAST).
+/// </summary>
+public static class GameRun {
+    /// <summary>A closed loopback port: the game's server is down unless a test starts it.</summary>
+    public const string NO_SERVER = "http://127.0.0.1:9";
+
+    public static string newDataFolder() {
+        string path = Path.Combine(Path.GetTempPath(), "storygame-test-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(path);
+        return path;
+    }
+
+    /// <summary>Plays the commands on a launch of the game and returns what the screen printed.</summary>
+    public static string play(string dataFolder, string commands, string serverUrl = NO_SERVER) {
+        var info = new ProcessStartInfo("dotnet") {
+            RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true,
+            StandardOutputEncoding = Encoding.UTF8, StandardErrorEncoding = Encoding.UTF8, StandardInputEncoding = new UTF8Encoding(false),
+        };
+        info.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "StoryGame.dll"));
+        info.ArgumentList.Add(dataFolder);
+        info.Environment["FRAME_LOOP_FAST"] = "1";
+        info.Environment["GAME_SERVER_URL"] = serverUrl;
+        using Process game = Process.Start(info);
+        var log = new StringBuilder();
+        game.ErrorDataReceived += (_, e) => { lock (log) log.AppendLine(e.Data); };
+        game.BeginErrorReadLine();
+        Task<string> screen = game.StandardOutput.ReadToEndAsync();
+        game.StandardInput.Write(commands.Replace("\r", "").Trim() + "\n");
+        game.StandardInput.Close();
+        if (!game.WaitForExit(120_000)) {
+            game.Kill(true);
+            throw new TimeoutException("the game did not end; log:\n" + log);
+        }
+        lastLog = log.ToString();
+        return screen.Result;
+    }
+
+    /// <summary>What the last launch wrote to standard error (Debug logs).</summary>
+    public static string lastLog = "";
+}

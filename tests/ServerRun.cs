@@ -1,0 +1,28 @@
+using System.Diagnostics;
+
+/// <summary>The server stand-in, started on a free loopback port for one test.</summary>
+public sealed class ServerRun : IDisposable {
+    private readonly Process server;
+    private readonly List<string> lines = new List<string>();
+    public readonly string url;
+
+    public ServerRun() {
+        var info = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardInput = true };
+        info.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "GameServer.dll"));
+        info.ArgumentList.Add("0");
+        server = Process.Start(info);
+        url = server.StandardOutput.ReadLine().Substring("listening ".Length).TrimEnd('/');
+        server.OutputDataReceived += (_, e) => { if (e.Data != null) lock (lines) lines.Add(e.Data); };
+        server.BeginOutputReadLine();
+    }
+
+    /// <summary>The request lines the server has printed so far.</summary>
+    public List<string> requests {
+        get { lock (lines) return new List<string>(lines); }
+    }
+
+    public void Dispose() {
+        server.Kill();
+        server.WaitForExit();
+    }
+}
