@@ -2,6 +2,7 @@ using System;
 using Assets.Resources.Scripts.Controls;
 using Assets.Resources.Scripts.SaveLoad;
 using Assets.Resources.Scripts.Sources;
+using Assets.Resources.Scripts.Utils;
 
 namespace Resources.Scripts.Updates.UpdateGame {
     /// <summary>
@@ -13,12 +14,21 @@ namespace Resources.Scripts.Updates.UpdateGame {
             SaveLoader.savePlayerPref(PrefsEnum.BOTTLE_SIZE.ToString(), Settings.inkBottleNum);
             Settings.inkReloadTimeSeconds = Math.Min(Math.Max(Settings.inkReloadTimeSeconds, Settings.MIN_INK_RELOAD_TIME_SECONDS), Settings.MAX_INK_RELOAD_TIME_SECONDS);
             SaveLoader.savePlayerPref(PrefsEnum.TIME_RELOAD.ToString(), Settings.inkReloadTimeSeconds);
-            // Balances no honest play reaches are taken away.
+            // The ink label was written with the bottle size read before the limits.
+            GameControl.addInk(0, false);
+            // Balances no honest play reaches are taken away, and the player is warned (reason "1";
+            // HackSecureObject reports "2", a cheated clock "3").
+            bool cut = false;
             if (GameControl.getMoney() > Settings.CUT_HACKERS_MONEY_AMOUNT) {
                 GameControl.releaseMoney();
+                cut = true;
             }
             if (GameControl.getInk() > Settings.CUT_HACKERS_INK_AMOUNT) {
                 GameControl.releseInk();
+                cut = true;
+            }
+            if (cut) {
+                SecurityUtil.hackReaction("1");
             }
         }
     }

@@ -45,5 +45,10 @@ namespace Assets.Resources.Scripts.GameObjects.DeserializeClasses.till213
 
             return name == other.name;
         }
+
+        public override int GetHashCode()
+        {
+            return name == null ? 0 : name.GetHashCode();
+        }
     }
 }

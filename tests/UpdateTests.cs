@@ -1,0 +1,163 @@
+using System.Runtime.Serialization.Formatters.Binary;
+using Assets.Resources.Scripts.Controls;
+using Assets.Resources.Scripts.GameObjects.DeserializeClasses.till213;
+using Assets.Resources.Scripts.SaveLoad;
+using Assets.Resources.Scripts.Sources;
+using Resources.Scripts.UpdateContent.UpdateScripts;
+using Xunit;
+
+/// <summary>
+/// New content on update, the game-logic update at launch, the library calls and their rules.
+/// In-process tests here set the engine's data folder and resources root (EngineHost.setup).
+/// </summary>
+[Collection("engine")]
+public class UpdateTests {
+    private const string NEW_SCENARIO = "ТАЙНОЕ БЕЗМОЛВИЕ";
+    private static readonly Dictionary<string, string> FIRST_QUEST = new Dictionary<string, string> {
+        {"ПЛАНЕТА АНУНАК", "Планета Анунак"}, {"ПОСЛЕДНИЙ КОНФЕДЕРАТ", "Конфедерат"}, {NEW_SCENARIO, "Предыстория рождения"}
+    };
+
+    /// <summary>A data folder as a player of that version leaves it: prefs and a save.</summary>
+    private static string dataFolder(string version, int ink, int money, string limits, params string[] scenarios) {
+        string path = GameRun.newDataFolder();
+        File.WriteAllText(Path.Combine(path, "PlayerPrefs.json"), "{" + limits + "\"LAST_PLAYED_APP_VERSION\":\"s" + version
+            + "\",\"START_QUEST_PASSED\":\"sTrue\",\"USER_INFO_ALREADY_FORCED\":\"sTrue\"}");
+        var data = new GameDataFrom213(DateTime.Now.ToString(), 7200, ink, money, null);
+        data.scenarios = scenarios.Select(name => new ScenarioObjFrom213(name, 0) {
+            quests = new[] { new QuestObjFrom213(1, FIRST_QUEST[name], 2, "True", null, null) }
+        }).ToArray();
+        using (FileStream file = File.Create(Path.Combine(path, "QM_GAME_DATA.dat"))) {
+            new BinaryFormatter().Serialize(file, data);
+        }
+        return path;
+    }
+
+    private static GameDataFrom213 saved(string path) {
+        using (FileStream file = File.OpenRead(Path.Combine(path, "QM_GAME_DATA.dat"))) {
+            return (GameDataFrom213)new BinaryFormatter().Deserialize(file);
+        }
+    }
+
+    private static string[] savedNames(string path) {
+        return saved(path).scenarios.Select(s => s.name).ToArray();
+    }
+
+    private static string prefs(string path) {
+        return File.ReadAllText(Path.Combine(path, "PlayerPrefs.json"));
+    }
+
+    private static readonly Lazy<string> engine = new Lazy<string>(() => {
+        string path = GameRun.newDataFolder();
+        UnityEngine.EngineHost.setup("2.1.7", "com.example.storygame", Path.Combine(AppContext.BaseDirectory, "Resources"), path);
+        return path;
+    });
+
+    [Fact]
+    public void olderSaveGainsTheUpdateScenarioOnceWithItsQuests() {
+        string older = dataFolder("2.1.6", 5, 20, "", "ПЛАНЕТА АНУНАК", "ПОСЛЕДНИЙ КОНФЕДЕРАТ");
+        string screen = GameRun.play(older, "click Играть\nlook\nquit");
+        Assert.Contains("text ScenarioName: " + NEW_SCENARIO, screen);
+        Assert.Contains("button Quest(Clone) [Предыстория рождения]", screen);
+        Assert.Contains("button Quest(Clone) [За стенами замка]", screen);
+        Assert.Equal(new[] { NEW_SCENARIO, "ПЛАНЕТА АНУНАК", "ПОСЛЕДНИЙ КОНФЕДЕРАТ" }, savedNames(older));
+        Assert.Equal(2, saved(older).scenarios[0].quests.Length);
+        Assert.Contains("\"LAST_PLAYED_APP_VERSION\":\"s2.1.7\"", prefs(older));
+
+        string current = dataFolder("2.1.7", 5, 20, "", "ПЛАНЕТА АНУНАК");
+        GameRun.play(current, "quit");
+        Assert.Equal(new[] { "ПЛАНЕТА АНУНАК" }, savedNames(current));
+
+        // An older save that already holds the scenario keeps one copy (ScenarioObjFrom213 compares by name).
+        string holding = dataFolder("2.1.6", 5, 20, "", "ПЛАНЕТА АНУНАК", NEW_SCENARIO);
+        GameRun.play(holding, "quit");
+        Assert.Equal(new[] { NEW_SCENARIO, "ПЛАНЕТА АНУНАК" }, savedNames(holding));
+    }
+
+    [Fact]
+    public void launchCutsCheatedBalancesAndWarns() {
+        string data = dataFolder("2.1.7", 600, 5000, "\"BOTTLE_SIZE\":\"i1000\",\"TIME_RELOAD\":\"i10\",", "ПЛАНЕТА АНУНАК");
+        string screen = GameRun.play(data, "look\nquit");
+        Assert.Contains("text Text: Обнаружено нарушение", screen);
+        Assert.Contains("text IncText: 0/20", screen);
+        Assert.Contains("text MoneyText: 0 x", screen);
+        Assert.Contains("\"BOTTLE_SIZE\":\"i20\"", prefs(data));
+        Assert.Contains("\"TIME_RELOAD\":\"i1800\"", prefs(data));
+        Assert.Equal(0, saved(data).money);
+        Assert.Equal(0, saved(data).inc);
+    }
+
+    [Fact]
+    public void gameLogicUpdaterRaisesLowLimitsAndKeepsBalancesAtTheCut() {
+        string data = dataFolder("2.1.7", Settings.CUT_HACKERS_INK_AMOUNT, Settings.CUT_HACKERS_MONEY_AMOUNT,
+            "\"BOTTLE_SIZE\":\"i1\",\"TIME_RELOAD\":\"i99999\",", "ПЛАНЕТА АНУНАК");
+        string screen = GameRun.play(data, "look\nquit");
+        Assert.DoesNotContain("Обнаружено нарушение", screen);
+        Assert.Contains("text IncText: 500/5", screen);
+        Assert.Contains("text MoneyText: 3000 x", screen);
+        Assert.Contains("\"BOTTLE_SIZE\":\"i5\"", prefs(data));
+        Assert.Contains("\"TIME_RELOAD\":\"i7200\"", prefs(data));
+    }
+
+    [Fact]
+    public void libraryCallsSaveLoadTextsAndFps() {
+        string folder = engine.Value;
+        bool fellBack = false;
+        Assert.Equal(new List<string> { "нет" }, UniversalSaveLoad.load("absent.dat", () => { fellBack = true; return new List<string> { "нет" }; }));
+        Assert.True(fellBack);
+        UniversalSaveLoad.save(new Dictionary<string, int> { {"ключ", 3} }, "any.dat");
+        Assert.True(File.Exists(Path.Combine(folder, "any.dat")));
+        Assert.Equal(3, UniversalSaveLoad.load<Dictionary<string, int>>("any.dat", () => throw new Exception("no fallback"))["ключ"]);
+
+        StartQuestTextSource.reset();
+        var texts = Enumerable.Range(0, 8).Select(_ => StartQuestTextSource.getNextText()).ToList();
+        Assert.Equal("Что происходит?", texts[0]);
+        Assert.Equal("что?... кажется что-то происходит...", texts[6]);
+        Assert.Equal("", texts[7]);
+        StartQuestTextSource.reset();
+        Assert.Equal("Что происходит?", StartQuestTextSource.getNextText());
+
+        FPSDisplay fps = new UnityEngine.GameObject("fps").AddComponent<FPSDisplay>();
+        UnityEngine.EngineHost.runFrames(70, 1 / 35f);
+        Assert.InRange(fps.fps, 34.5f, 35.5f);
+        UnityEngine.Object.Destroy(fps.gameObject);
+    }
+
+    [Fact]
+    public void updateListVersionWindow() {
+        _ = engine.Value;
+        var added = UpdateContentControl.getListOfNewContent(216, 217);
+        Assert.Equal(NEW_SCENARIO, Assert.Single(added).name);
+        Assert.Equal(new[] { "Предыстория рождения", "За стенами замка" }, added.First.Value.quests.Select(q => q.name));
+        Assert.Single(UpdateContentControl.getListOfNewContent(100, 300));
+        Assert.Empty(UpdateContentControl.getListOfNewContent(217, 217));
+        Assert.Empty(UpdateContentControl.getListOfNewContent(200, 216));
+    }
+
+    [Fact]
+    public void scoreCalculatorCapsAttemptsAndRejectsBadDifficulty() {
+        Assert.Equal(300, ScoreCalculator.getScore(1, 3));
+        Assert.Equal(210, ScoreCalculator.getScore(4, 3));
+        Assert.Equal(50, ScoreCalculator.getScore(10, 5));
+        Assert.Equal(50, ScoreCalculator.getScore(25, 5));
+        Assert.Throws<Exception>(() => ScoreCalculator.getScore(1, 0));
+        Assert.Throws<Exception>(() => ScoreCalculator.getMaxScore(6));
+    }
+
+    [Fact]
+    public void questDelayCalculatorStepsAndNegativeAttempt() {
+        Assert.Equal(new[] { 0, 15, 60, 300, 1200, 3600, 10800, 18000, 18000 },
+            Enumerable.Range(0, 9).Select(QuestDelayCalculator.getDelayTime));
+        Assert.Throws<Exception>(() => QuestDelayCalculator.getDelayTime(-1));
+    }
+
+    [Fact]
+    public void statModifierRejectsARepeatedName() {
+        var modifier = new StatModifier().checkAndChangeItem("ключ", 2).changeStat(TStats.Strength, 1);
+        Assert.Equal(-2, modifier.checkingItems["ключ"]);
+        Assert.Equal(2, modifier.changedItems["ключ"]);
+        Assert.Throws<ArgumentException>(() => modifier.changeStat("Strength", 2));
+        Assert.Throws<ArgumentException>(() => modifier.changeItem("ключ", 1));
+        modifier.reset().changeItem("ключ", 1);
+        Assert.Equal(1, modifier.changedItems["ключ"]);
+    }
+}
