@@ -12,8 +12,8 @@ public sealed class ServerRun : IDisposable {
         info.ArgumentList.Add("0");
         server = Process.Start(info);
         url = server.StandardOutput.ReadLine().Substring("listening ".Length).TrimEnd('/');
-        server.OutputDataReceived += (_, e) => { if (e.Data != null) lock (lines) lines.Add(e.Data); };
-        server.BeginOutputReadLine();
+        // The first line was read synchronously, so the rest is read on a thread of its own.
+        new Thread(() => { string line; while ((line = server.StandardOutput.ReadLine()) != null) lock (lines) lines.Add(line); }) { IsBackground = true }.Start();
     }
 
     /// <summary>The request lines the server has printed so far.</summary>

@@ -20,9 +20,14 @@
 // Commands, one a line (output on standard output):
 //   look                   "screen <newest scene>", then for each active object of the newest
 //                          scene and DontDestroyOnLoad objects, in hierarchy order:
-//                          "text <object>: <text>" (Text, TextMeshProUGUI; non-empty),
+//                          "text <object>: <text>" (Text, TextMeshProUGUI; non-empty; a text of
+//                          several pages ends with " [page <shown>/<count>]"),
 //                          "input <object>: <text>", "button <object> [<label>]" (+ " disabled"
-//                          when not interactable); line breaks in texts are written as \n
+//                          when not interactable), "image <object>: <sprite>" (+ " color
+//                          RRGGBBAA" when not white), "bar <object>: <fill>%" (an image
+//                          the code fills, e.g. a progress bar), "slider <object>: <value>", "toggle
+//                          <object>: on|off", "animator <object>: <parameters set true>";
+//                          line breaks in texts are written as \n
 //   click <label or name>  the active button with that label (the text on it or in its children),
 //                          else that object name, newest scene first: pressed for a frame
 //                          (Input.GetMouseButton(0)), then its onClick runs
@@ -32,12 +37,17 @@
 //                          a returned value is printed as "result <value>"
 //   tap <object> <column>  pointer click at that character column of the object's text: sent to
 //                          the IPointerClickHandler scripts of the object (or its nearest parent
-//                          with some), after a frame with the mouse button down on it
+//                          with some), after a frame with the mouse button down on it; the object
+//                          may be a path of names ending in it (e.g. PanelText/Text)
+//   set <object> <value>   a drag of the object's Slider to the value, or a tap of its Toggle to
+//                          true/false (raises onValueChanged)
 //   key <KeyCode>          the key is down for one frame (e.g. key Escape)
 //   type <object> <text>   the keyboard: sets the text of the object's InputField, else its Text
 //   wait <seconds>         runs frames for that much game time
 //   focus false|true       OnApplicationFocus / OnApplicationPause to every live script
 //   quit                   OnApplicationQuit to every live script, then the loop ends
+// The phone's speaker and screen print as they happen: "sound <object>: <clip>" when an
+// AudioSource plays, "sleep timeout: never|as the system sets" when Screen.sleepTimeout changes.
 // Errors are written as "error: <message>"; Debug logs go to standard error.
 using System;
 using System.Collections.Concurrent;
@@ -201,6 +211,15 @@ namespace UnityEngine {
                         field.GetComponent<Text>().text = value;
                     }
                     break;
+                case "set":
+                    string[] set = rest.Split(' ', 2);
+                    GameObject widget = GameObject.Find(set[0]);
+                    if (widget.components.OfType<Toggle>().FirstOrDefault() is Toggle toggle) {
+                        toggle.isOn = bool.Parse(set[1]);
+                    } else {
+                        widget.GetComponent<Slider>().value = float.Parse(set[1], CultureInfo.InvariantCulture);
+                    }
+                    break;
                 case "key":
                     Input.nextKeys.Add(Enum.Parse<KeyCode>(rest, true));
                     break;
@@ -269,11 +288,26 @@ namespace UnityEngine {
                     }
                     string text = c is Text t ? t.text : (c as TMP_Text)?.text;
                     if (!string.IsNullOrEmpty(text)) {
-                        print("text " + go.name + ": " + shown(text));
+                        TMP_TextInfo pages = (c as TMP_Text)?.textInfo;
+                        print("text " + go.name + ": " + shown(text) + (pages?.pageCount > 1
+                            ? " [page " + ((TMP_Text)c).pageToDisplay + "/" + pages.pageCount + "]" : ""));
                     } else if (c is InputField input) {
                         print("input " + go.name + ": " + shown(input.text));
                     } else if (c is Button button) {
                         print("button " + go.name + " [" + shown(label(button)) + "]" + (button.interactable ? "" : " disabled"));
+                    } else if (c is Image bar && bar.filled) {
+                        print("bar " + go.name + ": " + Math.Round(bar.fillAmount * 100) + "%");
+                    } else if (c is Image image && image.sprite != null) {
+                        Color k = image.color;
+                        string tint = k.r == 1 && k.g == 1 && k.b == 1 && k.a == 1 ? ""
+                            : " color " + string.Concat(new[] { k.r, k.g, k.b, k.a }.Select(v => ((int)Math.Round(v * 255)).ToString("X2")));
+                        print("image " + go.name + ": " + image.sprite.name + tint);
+                    } else if (c is Slider slider) {
+                        print("slider " + go.name + ": " + slider.value.ToString(CultureInfo.InvariantCulture));
+                    } else if (c is Toggle toggle) {
+                        print("toggle " + go.name + ": " + (toggle.isOn ? "on" : "off"));
+                    } else if (c is Animator animator && animator.trueBools.Any()) {
+                        print("animator " + go.name + ": " + string.Join(", ", animator.trueBools));
                     }
                 }
             }
@@ -302,7 +336,7 @@ namespace UnityEngine {
         }
 
         private static void tap(string name, int column) {
-            GameObject target = GameObject.Find(name);
+            GameObject target = name.Contains('/') ? byPath(name) : GameObject.Find(name);
             Input.mousePosition = new Vector3(column, 0, 0);
             press(target);
             var pointer = new PointerEventData { position = new Vector2(column, 0) };
@@ -320,6 +354,23 @@ namespace UnityEngine {
                     break;
                 }
             }
+        }
+
+        /// <summary>The active object whose names from some ancestor down match the path, newest scene first.</summary>
+        private static GameObject byPath(string path) {
+            string[] names = path.Split('/');
+            List<GameObject> objects = hierarchy(o => true);
+            objects.Reverse();
+            GameObject found = objects.OrderBy(Engine.sceneRank).FirstOrDefault(o => {
+                Transform t = o.transform;
+                for (int i = names.Length - 1; i >= 0; i--, t = t.parent) {
+                    if (t == null || t.gameObject.name != names[i]) {
+                        return false;
+                    }
+                }
+                return true;
+            });
+            return found ?? throw new CommandError("no active object " + path);
         }
 
         private static void callMethod(string typeName, string methodName, string args) {

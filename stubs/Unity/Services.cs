@@ -76,8 +76,19 @@ namespace UnityEngine {
         public const int SystemSetting = -2;
     }
 
+    /// <summary>The phone's screen: a change of its sleep setting is printed.</summary>
     public static class Screen {
-        public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
+        private static int sleep = SleepTimeout.SystemSetting;
+
+        public static int sleepTimeout {
+            get { return sleep; }
+            set {
+                if (sleep != value) {
+                    sleep = value;
+                    EngineHost.print("sleep timeout: " + (value == SleepTimeout.NeverSleep ? "never" : "as the system sets"));
+                }
+            }
+        }
     }
 
     public enum KeyCode { None, Escape }
@@ -248,8 +259,9 @@ namespace UnityEngine {
         public bool loop { get; set; }
         public bool playOnAwake { get; set; }
 
-        /// <summary>Nothing sounds.</summary>
+        /// <summary>The phone's speaker: the clip played is printed.</summary>
         public void Play() {
+            EngineHost.print("sound " + name + ": " + (clip == null ? "" : clip.name));
         }
 
         public void Stop() {
@@ -266,6 +278,11 @@ namespace UnityEngine {
 
         public void SetBool(string name, bool value) {
             bools[name] = value;
+        }
+
+        /// <summary>The parameters set true (what look shows).</summary>
+        internal IEnumerable<string> trueBools {
+            get { return bools.Where(b => b.Value).Select(b => b.Key); }
         }
     }
 
