@@ -395,7 +395,7 @@ public class AnalyticsClient : MonoBehaviour
         {
             typeof(AnalyticData), typeof(Event), typeof(Event[]), typeof(List<Event>),
             typeof(Dictionary<string, string>), typeof(KeyValuePair<string, string>),
-            typeof(KeyValuePair<string, string>[]), EqualityComparer<string>.Default.GetType()
+            typeof(KeyValuePair<string, string>[]), Type.GetType("System.Collections.Generic.GenericEqualityComparer`1[System.String]")
         };
 
         public override Type BindToType(string assemblyName, string typeName)

@@ -15,8 +15,9 @@ public static class GameRun {
         return path;
     }
 
-    /// <summary>Plays the commands on a launch of the game and returns what the screen printed.</summary>
-    public static string play(string dataFolder, string commands, string serverUrl = NO_SERVER) {
+    /// <summary>Plays the commands on a launch of the game and returns what the screen printed;
+    /// settings are more environment settings of the start (name, value).</summary>
+    public static string play(string dataFolder, string commands, string serverUrl = NO_SERVER, params (string, string)[] settings) {
         var info = new ProcessStartInfo("dotnet") {
             RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true,
             StandardOutputEncoding = Encoding.UTF8, StandardErrorEncoding = Encoding.UTF8, StandardInputEncoding = new UTF8Encoding(false),
@@ -25,6 +26,9 @@ public static class GameRun {
         info.ArgumentList.Add(dataFolder);
         info.Environment["FRAME_LOOP_FAST"] = "1";
         info.Environment["GAME_SERVER_URL"] = serverUrl;
+        foreach ((string name, string value) in settings) {
+            info.Environment[name] = value;
+        }
         using Process game = Process.Start(info);
         var log = new StringBuilder();
         game.ErrorDataReceived += (_, e) => { lock (log) log.AppendLine(e.Data); };

@@ -1,5 +1,9 @@
 // Stand-in for Unity's UnityEngine.Networking: UnityWebRequest makes a real HTTP request with
 // HttpClient; Send() returns an operation that is done once the answer (or the failure) is in.
+// A request sent before the app quits still goes out (at most 2 s): nobody reads its answer.
+using System;
+using System.Collections.Concurrent;
+using System.Linq;
 using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
@@ -23,7 +27,12 @@ namespace UnityEngine.Networking {
 
     public class UnityWebRequest {
         private static readonly HttpClient client = new HttpClient();
+        private static readonly ConcurrentDictionary<Task, bool> inFlight = new ConcurrentDictionary<Task, bool>();
         private readonly HttpRequestMessage request;
+
+        static UnityWebRequest() {
+            AppDomain.CurrentDomain.ProcessExit += (_, _) => Task.WaitAll(inFlight.Keys.ToArray(), 2000);
+        }
 
         public bool isNetworkError { get; private set; }
         /// <summary>Null on success; the failure's message, or "HTTP code reason" for 4xx/5xx.</summary>
@@ -48,7 +57,10 @@ namespace UnityEngine.Networking {
         }
 
         public UnityWebRequestAsyncOperation Send() {
-            return new UnityWebRequestAsyncOperation(run());
+            Task task = run();
+            inFlight[task] = true;
+            task.ContinueWith(t => inFlight.TryRemove(t, out _));
+            return new UnityWebRequestAsyncOperation(task);
         }
 
         private async Task run() {

@@ -85,8 +85,19 @@ namespace UnityEngine.UI {
     }
 
     public class Image : MaskableGraphic {
+        private float fill = 1f;
+        /// <summary>Set once the code fills it (a progress bar): the screen shows it then.</summary>
+        internal bool filled;
+
         public Sprite sprite { get; set; }
-        public float fillAmount { get; set; } = 1f;
+
+        public float fillAmount {
+            get { return fill; }
+            set {
+                fill = value;
+                filled = true;
+            }
+        }
     }
 
     public class Selectable : UIBehaviour {
@@ -140,8 +151,21 @@ namespace UnityEngine.UI {
         }
     }
 
+    /// <summary>Setting text raises onValueChanged when it changes, as typing would.</summary>
     public class InputField : Selectable {
-        public string text { get; set; } = "";
+        private string current = "";
+
+        public UnityEvent<string> onValueChanged { get; } = new UnityEvent<string>();
+
+        public string text {
+            get { return current; }
+            set {
+                if (current != value) {
+                    current = value;
+                    onValueChanged.Invoke(value);
+                }
+            }
+        }
     }
 
     public class ScrollRect : UIBehaviour {
