@@ -24,9 +24,9 @@
 //                          several pages ends with " [page <shown>/<count>]"),
 //                          "input <object>: <text>", "button <object> [<label>]" (+ " disabled"
 //                          when not interactable), "image <object>: <sprite>" (+ " color
-//                          RRGGBBAA" when not white), "bar <object>: <fill>%" (an image
-//                          the code fills, e.g. a progress bar), "slider <object>: <value>", "toggle
-//                          <object>: on|off", "animator <object>: <parameters set true>";
+//                          RRGGBBAA" when not white), "bar <object>: <fill>%" (an image the
+//                          code fills, e.g. a progress bar), "slider <object>: <value>",
+//                          "toggle <object>: on|off", "animator <object>: <parameters set true>";
 //                          line breaks in texts are written as \n
 //   click <label or name>  the active button with that label (the text on it or in its children),
 //                          else that object name, newest scene first: pressed for a frame

@@ -15,6 +15,8 @@ namespace Assets.Resources.Scripts.MiniQuest.Testing
             // questName scene parameter.
             var nameQuest = MiniQuestCatalog.instance.getMiniQuest(questName).name;
             SceneControl.setStringParam("questName", nameQuest);
+            SceneControl.setItemList(new System.Collections.Generic.List<ChangedItemObj>());
+            SceneControl.setStringParam("passedSteps", null);
             SceneControl.pauseGameWithScene(TScenes.QuestScene);
         }
     }

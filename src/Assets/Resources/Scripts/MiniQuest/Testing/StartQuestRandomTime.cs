@@ -29,13 +29,13 @@ namespace Assets.Resources.Scripts.MiniQuest.Testing
         [UsedImplicitly]
         private void FixedUpdate()
         {
-            // The timer counts only while unpaused and is never reset here, so once the timeout
-            // passes a quest is started on every fixed update.
+            // The timer counts only while unpaused and restarts with each quest it starts.
             if (!pauseTimer)
             {
                 timeSinceLastQuest += Time.deltaTime;
                 if (timeSinceLastQuest > TIMEOUT)
                 {
+                    timeSinceLastQuest = 0;
                     StartRandomQuest();
                 }
             }
@@ -48,6 +48,9 @@ namespace Assets.Resources.Scripts.MiniQuest.Testing
             // Upper bound is exclusive, giving 0 to count-1; an empty catalog always gives 0.
             var index = random.Next(0, questsCount);
             SceneControl.setStringParam("questNumber", index.ToString());
+            SceneControl.setStringParam("questName", quests[index].name);
+            SceneControl.setItemList(new System.Collections.Generic.List<ChangedItemObj>());
+            SceneControl.setStringParam("passedSteps", null);
             SceneControl.pauseGameWithScene(TScenes.QuestScene);
         }
     }
