@@ -1,5 +1,6 @@
 // Stand-in for the Unity Ads service (UnityEngine.Advertisements): once initialized every
-// placement is ready, and Show plays a blank ad to its end at once.
+// placement is ready, and Show plays a blank ad to its end at once; the screen prints
+// "ad <placement>: played to the end".
 using System;
 
 namespace UnityEngine.Advertisements {
@@ -26,6 +27,7 @@ namespace UnityEngine.Advertisements {
 
         /// <summary>Answers resultCallback(ShowResult.Finished) at once.</summary>
         public static void Show(string placementId, ShowOptions showOptions) {
+            Console.WriteLine("ad " + placementId + ": played to the end");
             showOptions.resultCallback?.Invoke(ShowResult.Finished);
         }
     }

@@ -1,7 +1,8 @@
 // Stand-in for Unity IAP (UnityEngine.Purchasing) and the phone's billing service behind it. The
 // store knows only the products the game configures, with empty store data (price 0, no currency,
 // empty title and description). Nobody pays here: a purchase the game starts fails, and only a
-// test's call to StoreStandIn.approvePurchase makes the store deliver one with a valid receipt.
+// test's call to StoreStandIn.approvePurchase makes the store deliver one with a valid receipt
+// (or with the forged receipt it is given, which the validator refuses).
 using System;
 using System.Collections.Generic;
 using UnityEngine.Purchasing.Extension;
@@ -138,12 +139,17 @@ namespace UnityEngine.Purchasing {
 
         /// <summary>
         /// TEST HOOK: the store approves a payment for productId (configured by the last
-        /// Initialize) and answers the listener's ProcessPurchase with a new valid receipt.
+        /// Initialize) and answers the listener's ProcessPurchase with a new valid receipt; or,
+        /// given a receipt, delivers that one as a tampered store would (the validator refuses it).
         /// </summary>
-        public static PurchaseProcessingResult approvePurchase(string productId) {
+        public static PurchaseProcessingResult approvePurchase(string productId, string forgedReceipt = null) {
             Product product = current.products.WithID(productId);
-            product.receipt = "{\"Store\":\"StandIn\",\"TransactionID\":\"" + Guid.NewGuid() + "\",\"ProductId\":\"" + productId + "\"}";
-            issuedReceipts.Add(product.receipt);
+            if (forgedReceipt != null) {
+                product.receipt = forgedReceipt;
+            } else {
+                product.receipt = "{\"Store\":\"StandIn\",\"TransactionID\":\"" + Guid.NewGuid() + "\",\"ProductId\":\"" + productId + "\"}";
+                issuedReceipts.Add(product.receipt);
+            }
             return current.listener.ProcessPurchase(new PurchaseEventArgs(product));
         }
     }
