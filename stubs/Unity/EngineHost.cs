@@ -10,7 +10,7 @@
 //   run()                                  the frame loop: a few frames, then commands from standard
 //                                          input until quit or end of input; returns exit code 0
 //   runFrames(count, length)               count frames of length seconds, without pacing (a frame
-//                                          waits up to 20 ms real time for pending web requests)
+//                                          waits up to 2 s real time for pending web requests)
 //   execute(command)                       runs one command and a few frames; returns what they
 //                                          wrote to standard output
 //   fast                                   (env FRAME_LOOP_FAST=1) frames of 1/targetFrameRate s
@@ -109,7 +109,7 @@ namespace UnityEngine {
 
         public static void runFrames(int count, float length) {
             for (int i = 0; i < count; i++) {
-                SpinWait.SpinUntil(() => !Engine.waitingForIo(), 20);
+                SpinWait.SpinUntil(() => !Engine.waitingForIo(), 2000);
                 Engine.frame(length);
             }
         }
