@@ -1,5 +1,6 @@
 using System.Diagnostics;
 using System.Text;
+using System.Text.RegularExpressions;
 
 /// <summary>
 /// Runs the start (StoryGame.dll) as the player runs it: a data folder, commands on standard
@@ -42,6 +43,12 @@ public static class GameRun {
         }
         lastLog = log.ToString();
         return screen.Result;
+    }
+
+    /// <summary>The screens that the look commands printed, in order: each from its scene's name
+    /// (the "screen " before it cut off) to the next look, with what the commands between printed.</summary>
+    public static string[] looks(string output) {
+        return Regex.Split(output, @"^screen (?=\w+Scene\r?$)", RegexOptions.Multiline).Skip(1).ToArray();
     }
 
     /// <summary>What the last launch wrote to standard error (Debug logs).</summary>

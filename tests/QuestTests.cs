@@ -1,10 +1,6 @@
 using System.Reflection;
-using System.Runtime.Serialization.Formatters.Binary;
-using System.Text.RegularExpressions;
-using Assets.Resources.Scripts.GameObjects.DeserializeClasses.till213;
 using Assets.Resources.Scripts.MiniQuest;
 using Assets.Resources.Scripts.MiniQuest.Structure;
-using Assets.Resources.Scripts.SaveLoad;
 using Xunit;
 
 /// <summary>
@@ -22,22 +18,11 @@ public class QuestTests {
     /// the first `passed` quests of ПЛАНЕТА АНУНАК and `silencePassed` of ТАЙНОЕ БЕЗМОЛВИЕ passed
     /// at the first attempt.</summary>
     private static string saved(int ink, int money, int passed, int silencePassed = 0, string prefs = "") {
-        string path = GameRun.newDataFolder();
-        File.WriteAllText(Path.Combine(path, "PlayerPrefs.json"), "{\"LAST_PLAYED_APP_VERSION\":\"s2.1.7\","
-            + "\"START_QUEST_PASSED\":\"sTrue\",\"USER_INFO_ALREADY_FORCED\":\"sTrue\",\"FIRST_START\":\"sFalse\","
-            + "\"BOTTLE_SIZE\":\"i5\",\"TIME_RELOAD\":\"i7200\",\"NICK\":\"sИрвин\"" + prefs + "}");
-        var data = new GameDataFrom213(DateTime.Now.ToString("s"), 7200, ink, money, null);
-        data.scenarios = new[] { scenario(ANUNAK, ANUNAK_QUESTS, passed), scenario(SILENCE, SILENCE_QUESTS, silencePassed) };
-        using (FileStream file = File.Create(Path.Combine(path, SaveLoader.FILE_NAME))) {
-            new BinaryFormatter().Serialize(file, data);
-        }
-        return path;
-    }
-
-    private static ScenarioObjFrom213 scenario(string name, string[] quests, int passed) {
-        return new ScenarioObjFrom213(name, 0) {
-            quests = quests.Select((q, i) => new QuestObjFrom213(i + 1, q, i < passed ? 1 : 0, (i < passed).ToString(), null, null)).ToArray()
-        };
+        string path = SavedGame.dataFolder("\"FIRST_START\":\"sFalse\",\"BOTTLE_SIZE\":\"i5\",\"TIME_RELOAD\":\"i7200\",\"NICK\":\"sИрвин\","
+            + prefs);
+        return SavedGame.withSave(path, ink, money, new[] {
+            SavedGame.scenario(ANUNAK, ANUNAK_QUESTS, passed), SavedGame.scenario(SILENCE, SILENCE_QUESTS, silencePassed)
+        });
     }
 
     /// <summary>Opens the quest list of the shown scenario and starts the quest (again: the list is open).</summary>
@@ -53,15 +38,11 @@ public class QuestTests {
         return string.Concat(labels.Select(l => "click " + l + "\n"));
     }
 
-    private static string prefs(string path) {
-        return File.ReadAllText(Path.Combine(path, "PlayerPrefs.json"));
-    }
-
     /// <summary>Plays a launch: the screens that look printed, in order; every command went through.</summary>
     private static string[] play(string data, string commands, string serverUrl = GameRun.NO_SERVER, params (string, string)[] settings) {
         string output = GameRun.play(data, commands, serverUrl, settings);
         Assert.DoesNotMatch("(?m)^error: ", output);
-        return Regex.Split(output, @"^screen (?=\w+Scene\n)", RegexOptions.Multiline).Skip(1).ToArray();
+        return GameRun.looks(output);
     }
 
     private const string ANUNAK_WIN = "click Взять снаряжение\nclick Отогнать зверя выстрелами\nclick Перевязать пилота\n"
@@ -128,8 +109,8 @@ public class QuestTests {
         Assert.Contains("image ChangeStyleBut: night_style_img", screens[0]);
         Assert.Contains("image ChangeStyleBut: sun_style_img", screens[8]);
         Assert.Contains("image ChangeStyleBut: normal_style_img", screens[9]);
-        Assert.Contains("\"QUEST_STYLE\":\"i2\"", prefs(data));
-        Assert.Contains("\"TEXT_SIZE\":\"i47\"", prefs(data));
+        Assert.Contains("\"QUEST_STYLE\":\"i2\"", SavedGame.prefs(data));
+        Assert.Contains("\"TEXT_SIZE\":\"i47\"", SavedGame.prefs(data));
         // The back button asks, then the menu with nothing passed.
         Assert.Contains("text Text: Вернуться в меню", screens[10]);
         Assert.StartsWith("ScenarioScene", screens[11]);
@@ -162,11 +143,8 @@ public class QuestTests {
         Assert.Contains("text MoneyText: 90 x", screens[4]);
         Assert.Contains("text ScoreText: 400", screens[4]);
         // The ratings wait in the data folder for the server (down): 4 stars, then closed unrated.
-        using (FileStream file = File.OpenRead(Path.Combine(data, "SUSPENDED_EVENTS.dat"))) {
-            var events = ((AnalyticsClient.AnalyticData)new BinaryFormatter().Deserialize(file)).unsendedEventList;
-            Assert.Equal(new[] { "Планета Анунак 4", "Ночные страхи -1", "Остывший след -1" }, events
-                .Where(e => e.eventName == "QUEST_RATED").Select(e => e.parameters["questName"] + " " + e.parameters["rating"]));
-        }
+        Assert.Equal(new[] { "Планета Анунак 4", "Ночные страхи -1", "Остывший след -1" }, SavedGame.unsentEvents(data)
+            .Where(e => e.eventName == "QUEST_RATED").Select(e => e.parameters["questName"] + " " + e.parameters["rating"]));
     }
 
     [Fact]
@@ -184,12 +162,12 @@ public class QuestTests {
         // Later: offered again after the next pass; rating gives 30 and no more offers.
         Assert.Contains("button Text [Оценить]", screens[1]);
         Assert.Contains("text Amount: +30", screens[2]);
-        Assert.Contains("\"PLAYER_ALREADY_RATE\":\"sTrue\"", prefs(data));
+        Assert.Contains("\"PLAYER_ALREADY_RATE\":\"sTrue\"", SavedGame.prefs(data));
 
         data = saved(ink: 5, money: 0, passed: 2, silencePassed: 1);
         screens = play(data, "InterfaceControl.scenarioClick\n" + LAST + "click Никогда\nlook\n", server.url);
         Assert.DoesNotContain("Amount", screens[0]);
-        Assert.Contains("\"PLAYER_ALREADY_RATE\":\"sTrue\"", prefs(data));
+        Assert.Contains("\"PLAYER_ALREADY_RATE\":\"sTrue\"", SavedGame.prefs(data));
     }
 
     [Fact]
@@ -258,13 +236,13 @@ public class QuestTests {
         Assert.StartsWith("ScenarioScene", screens[4]);
         Assert.Contains("button IconAward(Clone) []", screens[4]);
         Assert.Contains("image PlayerIcon: 32", screens[4]);
-        Assert.Contains("\"START_QUEST_PASSED\":\"sTrue\"", prefs(data));
-        Assert.Contains("\"NICK\":\"sAlice\"", prefs(data));
+        Assert.Contains("\"START_QUEST_PASSED\":\"sTrue\"", SavedGame.prefs(data));
+        Assert.Contains("\"NICK\":\"sAlice\"", SavedGame.prefs(data));
         // From the settings for 30 essence: 20 is too little.
         Assert.Contains("Стоимость 30 эссенций.", screens[5]);
         Assert.Contains("text MessageText: Недостаточно эссенции", screens[6]);
 
-        data = saved(ink: 5, money: 40, passed: 0, prefs: ",\"GENDER\":\"s2\",\"PREFERRED_GENRE\":\"s3\"");
+        data = saved(ink: 5, money: 40, passed: 0, prefs: "\"GENDER\":\"s2\",\"PREFERRED_GENRE\":\"s3\",");
         screens = play(data, "InterfaceControl.showOfferRepeatPreQuest\nclick Да\nlook\n"
             + clicks("Прислушаться", "Взглянуть в зеркало", "Парня", "Промолчать", "Мчитесь верхом по прерии", "ButtonPass", "Да") + "look\n");
         Assert.StartsWith("StartQuestScene", screens[0]);

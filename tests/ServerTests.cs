@@ -1,7 +1,5 @@
 using System.Reflection;
-using System.Runtime.Serialization.Formatters.Binary;
 using System.Text;
-using System.Text.RegularExpressions;
 using Assets.Resources.Scripts.GameObjects.InterfaceShortScripts;
 using Xunit;
 
@@ -47,23 +45,8 @@ public class ServerTests {
         return server.requests.Where(l => l.Contains("/score/")).Select(l => l.Split("page=")[1].Split(' ')[0]).ToList();
     }
 
-    /// <summary>
-    /// The unsent events the game saved in the data folder (the file's name is written out: reading
-    /// AnalyticsClient's statics here would fix ServerSettings.SERVER_URL for this test process).
-    /// </summary>
-    private static List<AnalyticsClient.Event> saved(string data) {
-        using (FileStream file = File.OpenRead(Path.Combine(data, "SUSPENDED_EVENTS.dat"))) {
-            return ((AnalyticsClient.AnalyticData)new BinaryFormatter().Deserialize(file)).unsendedEventList;
-        }
-    }
-
     private static bool registered(string data) {
-        return File.ReadAllText(Path.Combine(data, "PlayerPrefs.json")).Contains("\"USER_REGISTRATED\":\"sTrue\"");
-    }
-
-    /// <summary>The screens that `look` printed, each from its "screen <scene>" line.</summary>
-    private static string[] looks(string screen) {
-        return Regex.Split(screen, @"^screen (?=\w+Scene$)", RegexOptions.Multiline).Skip(1).ToArray();
+        return SavedGame.prefs(data).Contains("\"USER_REGISTRATED\":\"sTrue\"");
     }
 
     [Fact]
@@ -72,7 +55,7 @@ public class ServerTests {
         // The server is down: the events stay queued and are saved for the next try.
         GameRun.play(data, SKIP + SEND + "quit");
         Assert.False(registered(data));
-        Assert.Equal(new[] { "player_info_set", "SESSION" }, saved(data).Select(e => e.eventName));
+        Assert.Equal(new[] { "player_info_set", "SESSION" }, SavedGame.unsentEvents(data).Select(e => e.eventName));
 
         // The server is up: a passed quest forces the send; the device registers once and then
         // uploads the saved events with the new ones; a focus loss sends what came after.
@@ -86,7 +69,7 @@ public class ServerTests {
             Assert.Equal(new[] { "SESSION" }, events(batches[1]));
             Assert.All(batches, b => Assert.Contains("/batch 200 ", b));
             Assert.True(registered(data));
-            Assert.Empty(saved(data));
+            Assert.Empty(SavedGame.unsentEvents(data));
         }
 
         // A server that does not know the device answers 403: no second register (the flag holds),
@@ -96,7 +79,7 @@ public class ServerTests {
             List<string> seen = lines(server, l => l.Count >= 2);
             Assert.DoesNotContain(seen, l => l.Contains("/register/"));
             Assert.Contains(seen, l => l.Contains("/batch 403 SESSION"));
-            List<AnalyticsClient.Event> left = saved(data);
+            List<AnalyticsClient.Event> left = SavedGame.unsentEvents(data);
             Assert.Contains(left, e => e.eventName == "SESSION");
             Assert.Contains(left, e => e.eventName == "SXSEND_EVENTS_ERROR" && e.parameters["code"] == "403");
         }
@@ -110,7 +93,7 @@ public class ServerTests {
         string screen = GameRun.play(data, SKIP + SEND + RATING + "look\nclick 21\nlook\n"
             + "RatingPresenter.requestInfo -1\nlook\nRatingPresenter.requestInfo 0\nRatingPresenter.requestInfo 1\n"
             + "RatingPresenter.requestInfo -2\ntype InputFieldPage 1\nlook\nRatingPresenter.buttonBackPressed\nlook\nquit", server.url);
-        string[] shown = looks(screen);
+        string[] shown = GameRun.looks(screen);
         // The player is 25th of 25: page 3, own row with the local nick and picture.
         Assert.StartsWith("RatingScene", shown[0]);
         Assert.Contains("input InputFieldPage: 3", shown[0]);
@@ -160,7 +143,7 @@ public class ServerTests {
         Assert.DoesNotContain("Плохое соединение", screen);
         Assert.DoesNotContain("LoadingSymbol", screen);
         // Stopped: the board keeps loading, and after 7 seconds tells of a bad connection.
-        string[] shown = looks(screen = GameRun.play(GameRun.newDataFolder(), CHECK, url));
+        string[] shown = GameRun.looks(screen = GameRun.play(GameRun.newDataFolder(), CHECK, url));
         Assert.Contains("image LoadingSymbol: loading", shown[0]);
         Assert.DoesNotContain("LoadingSymbol", shown[1]);
         Assert.Contains("text Text: Плохое соединение", shown[1]);
@@ -186,7 +169,7 @@ public class ServerTests {
         string screen = GameRun.play(GameRun.newDataFolder(), SKIP + RATING + "RatingPresenter.requestInfo -1\nRatingPresenter.requestInfo 0\n"
             + "RatingPresenter.requestInfo -2\nRatingPresenter.requestInfo 1\nlook\ntype InputFieldPage 99\nlook\n"
             + "type InputFieldPage 0\nlook\ntype InputFieldPage abc\nlook\nquit", server.url);
-        string[] shown = looks(screen);
+        string[] shown = GameRun.looks(screen);
         Assert.Contains("input InputFieldPage: 3", shown[0]);
         Assert.Contains("input InputFieldPage: 3", shown[1]);
         Assert.Contains("input InputFieldPage: 1", shown[2]);

@@ -1,8 +1,6 @@
 using System.Reflection;
 using System.Runtime.Loader;
-using System.Runtime.Serialization.Formatters.Binary;
 using System.Text.RegularExpressions;
-using Assets.Resources.Scripts.GameObjects.DeserializeClasses.till213;
 using Assets.Resources.Scripts.GameObjects.Shop;
 using Assets.Resources.Scripts.Sources;
 using Xunit;
@@ -15,33 +13,14 @@ public class ShopTests {
     /// <summary>A data folder of a player past the prologue, with that ink, essence, timer and
     /// prefs, and the first quest of ПЛАНЕТА АНУНАК passed or not.</summary>
     public static string player(int ink, int money, string prefs, int timer = 7200, bool firstPassed = false) {
-        string path = GameRun.newDataFolder();
-        File.WriteAllText(Path.Combine(path, "PlayerPrefs.json"), "{" + prefs + "\"LAST_PLAYED_APP_VERSION\":\"s2.1.7\","
-            + "\"START_QUEST_PASSED\":\"sTrue\",\"USER_INFO_ALREADY_FORCED\":\"sTrue\"}");
-        var data = new GameDataFrom213(DateTime.Now.ToString(), timer, ink, money, null) {
-            scenarios = new[] { new ScenarioObjFrom213("ПЛАНЕТА АНУНАК", 0) {
-                quests = new[] { "Планета Анунак", "Ночные страхи" }.Select((name, i) => new QuestObjFrom213(i + 1, name,
-                    i == 0 && firstPassed ? 1 : 0, (i == 0 && firstPassed).ToString(), null, null)).ToArray()
-            } }
-        };
-        using (FileStream file = File.Create(Path.Combine(path, "QM_GAME_DATA.dat"))) {
-            new BinaryFormatter().Serialize(file, data);
-        }
-        return path;
-    }
-
-    /// <summary>The screens that the look commands printed, in order.</summary>
-    public static string[] looks(string screen) {
-        return Regex.Split(screen, @"(?m)^(?=screen \w+Scene\r?$)").Skip(1).ToArray();
+        return SavedGame.withSave(SavedGame.dataFolder(prefs), ink, money, new[] {
+            SavedGame.scenario("ПЛАНЕТА АНУНАК", new[] { "Планета Анунак", "Ночные страхи" }, firstPassed ? 1 : 0)
+        }, timer);
     }
 
     /// <summary>The shop's tabs (ad, ink, money page) as their sprites show them.</summary>
     public static string tabs(string look) {
         return string.Join(",", Regex.Matches(look, @"image Tab: page_(\w+)").Select(m => m.Groups[1].Value));
-    }
-
-    public static string prefs(string path) {
-        return File.ReadAllText(Path.Combine(path, "PlayerPrefs.json"));
     }
 
     private static string buy(string cost) {
@@ -51,7 +30,7 @@ public class ShopTests {
     [Fact]
     public void firstVisitRunsTheTutorialWithItsGiftAndInkThenBackShowsTheNewValues() {
         string data = GameRun.newDataFolder();
-        string[] screens = looks(GameRun.play(data, "click Пропустить\nInterfaceControl.openShop 1\nlook\n" + NEXT + NEXT + NEXT
+        string[] screens = GameRun.looks(GameRun.play(data, "click Пропустить\nInterfaceControl.openShop 1\nlook\n" + NEXT + NEXT + NEXT
             + NEXT + "look\n" + NEXT + "look\n" + NEXT + NEXT + NEXT + "click Закончить обучение!\nShopControl.buttonBackClicked\nlook\n"
             + "InterfaceControl.openShop 3\nlook\nquit"));
         Assert.Equal(5, screens.Length);
@@ -68,7 +47,7 @@ public class ShopTests {
         Assert.Contains("text SecondaryText: +3 чернила", screens[1]);
         Assert.Contains("text ShopMoneyText: x 31", screens[2]);
         Assert.Contains("text MessageText: Поздравляем с покупкой!", screens[2]);
-        Assert.Contains("screen ScenarioScene", screens[3]);
+        Assert.StartsWith("ScenarioScene", screens[3]);
         Assert.Contains("text IncText: 11/5", screens[3]);
         Assert.Contains("text MoneyText: 31 x", screens[3]);
         // Once only.
@@ -81,7 +60,7 @@ public class ShopTests {
     [Fact]
     public void upgradesArePaidAppliedAndLeaveWhenTheyNoLongerFit() {
         string data = player(3, 536, "\"NEED_SHOP_LEARNING\":\"sFalse\",\"BOTTLE_SIZE\":\"i18\",\"TIME_RELOAD\":\"i2260\",", 2000);
-        string[] screens = looks(GameRun.play(data, "InterfaceControl.openShop 2\nlook\n" + buy("229") + buy("129") + buy("79")
+        string[] screens = GameRun.looks(GameRun.play(data, "InterfaceControl.openShop 2\nlook\n" + buy("229") + buy("129") + buy("79")
             + "look\n" + buy("219") + "look\nShopControl.openPage 2\n" + buy("99") + "ShopControl.showMessageClick 1\nlook\n"
             + "ShopControl.showMessageClick 2\nlook\nShopControl.buttonBackClicked\nlook\nquit"));
         Assert.Equal(6, screens.Length);
@@ -106,14 +85,14 @@ public class ShopTests {
         Assert.Contains("text IncText: 9/20", screens[5]);
         Assert.Contains("text MoneyText: 0 x", screens[5]);
         Assert.Contains("text IncTimeText: 00:27:", screens[5]);
-        Assert.Contains("\"BOTTLE_SIZE\":\"i20\"", prefs(data));
-        Assert.Contains("\"TIME_RELOAD\":\"i1900\"", prefs(data));
+        Assert.Contains("\"BOTTLE_SIZE\":\"i20\"", SavedGame.prefs(data));
+        Assert.Contains("\"TIME_RELOAD\":\"i1900\"", SavedGame.prefs(data));
     }
 
     [Fact]
     public void adRemovalAndMegaBundleSetEveryLimit() {
         string data = player(2, 3000, "\"NEED_SHOP_LEARNING\":\"sFalse\"," + LIMITS);
-        string[] screens = looks(GameRun.play(data, "InterfaceControl.openShop 1\n" + buy("699") + "look\n" + buy("2199")
+        string[] screens = GameRun.looks(GameRun.play(data, "InterfaceControl.openShop 1\n" + buy("699") + "look\n" + buy("2199")
             + "look\nShopControl.openPage 2\nlook\nShopControl.buttonBackClicked\nlook\nquit"));
         Assert.Contains("text MainText: Игра без лимитов!", screens[0]);
         Assert.DoesNotContain("Убрать рекламу", screens[0]);
@@ -125,9 +104,9 @@ public class ShopTests {
         Assert.Equal(3, Regex.Matches(screens[2], "text MainText: ").Count);
         Assert.Contains("text IncText: 20/20", screens[3]);
         Assert.Contains("text MoneyText: 102 x", screens[3]);
-        Assert.Contains("\"ADD_BLOCK\":\"sTrue\"", prefs(data));
-        Assert.Contains("\"BOTTLE_SIZE\":\"i20\"", prefs(data));
-        Assert.Contains("\"TIME_RELOAD\":\"i1800\"", prefs(data));
+        Assert.Contains("\"ADD_BLOCK\":\"sTrue\"", SavedGame.prefs(data));
+        Assert.Contains("\"BOTTLE_SIZE\":\"i20\"", SavedGame.prefs(data));
+        Assert.Contains("\"TIME_RELOAD\":\"i1800\"", SavedGame.prefs(data));
     }
 
     [Fact]
@@ -138,7 +117,7 @@ public class ShopTests {
         string screen = GameRun.play(data, "InterfaceControl.scenarioClick\n" + start + start + "look\n" + start
             + "InterfaceControl.openShop 1\nclick FREE\nclick Да\nlook\nclick FREE\nclick Да\nlook\n" + buy("699")
             + "ShopControl.buttonBackClicked\n" + start + start + "look\nquit");
-        string[] screens = looks(screen);
+        string[] screens = GameRun.looks(screen);
         Assert.Single(Regex.Matches(screen, "ad longAd: played to the end"));
         Assert.InRange(screen.IndexOf("ad longAd"), screen.IndexOf("screen ScenarioScene"), screen.IndexOf("screen ShopScene"));
         Assert.Single(Regex.Matches(screen, "ad rewardedVideo: played to the end"));
@@ -147,7 +126,7 @@ public class ShopTests {
         Assert.Matches(@"text MessageText: Рекламу можно будет посмотреть через:\\n(30 мин 00|29 мин)", screens[2]);
         Assert.Contains("text ShopMoneyText: x 725", screens[2]);
         Assert.Contains("text IncText: 0/5", screens[3]);
-        Assert.Contains("\"ADD_BLOCK\":\"sTrue\"", prefs(data));
+        Assert.Contains("\"ADD_BLOCK\":\"sTrue\"", SavedGame.prefs(data));
     }
 
     /// <summary>
@@ -218,7 +197,7 @@ public class ShopTests {
         string paid = game.run("look");
         Assert.Contains("text Amount: +300", paid);
         Assert.Contains("text ShopMoneyText: x 400", paid);
-        Assert.Contains("\"PURCHASING_PLAYER\":\"sTrue\"", prefs(data));
+        Assert.Contains("\"PURCHASING_PLAYER\":\"sTrue\"", SavedGame.prefs(data));
         game.approve("money5", "forged receipt");
         Assert.Contains("text ShopMoneyText: x 400", game.run("look"));
 
@@ -227,7 +206,7 @@ public class ShopTests {
         string mega = game.run("ShopControl.openPage 1", "click 2199", "click Да", "ShopControl.buttonBackClicked", "look");
         Assert.Contains("text IncText: 24/", mega);
         Assert.Contains("text MoneyText: 701 x", mega);
-        Assert.Contains("\"BOTTLE_SIZE\":\"i20\"", prefs(data));
+        Assert.Contains("\"BOTTLE_SIZE\":\"i20\"", SavedGame.prefs(data));
 
         game.run("focus false", "wait 1");
         Func<string> sent = () => string.Join(",", server.requests.Where(r => r.Contains("/batch 200")));

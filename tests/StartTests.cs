@@ -1,6 +1,4 @@
-using System.Runtime.Serialization.Formatters.Binary;
 using System.Text.Json;
-using Assets.Resources.Scripts.GameObjects.DeserializeClasses.till213;
 using Assets.Resources.Scripts.GameObjects.InterfaceShortScripts;
 using Assets.Resources.Scripts.SaveLoad;
 using Xunit;
@@ -16,44 +14,24 @@ public class StartTests {
 
     /// <summary>Prefs as an earlier launch leaves them (the prologue skipped, the tutorial done).</summary>
     private static string dataFolder(string version = "2.1.7", string reload = "7200") {
-        string path = GameRun.newDataFolder();
-        File.WriteAllText(Path.Combine(path, "PlayerPrefs.json"), "{\"LAST_PLAYED_APP_VERSION\":\"s" + version
-            + "\",\"START_QUEST_PASSED\":\"sTrue\",\"USER_INFO_ALREADY_FORCED\":\"sTrue\",\"FIRST_START\":\"sFalse\""
-            + ",\"BOTTLE_SIZE\":\"i5\",\"TIME_RELOAD\":\"i" + reload + "\",\"MUSIC_VOLUME\":\"f0.3\",\"SOUNDS_VOLUME\":\"f0.3\"}");
-        return path;
+        return SavedGame.dataFolder("\"FIRST_START\":\"sFalse\",\"BOTTLE_SIZE\":\"i5\",\"TIME_RELOAD\":\"i" + reload
+            + "\",\"MUSIC_VOLUME\":\"f0.3\",\"SOUNDS_VOLUME\":\"f0.3\",", version);
     }
 
     /// <summary>A save of this version: ПЛАНЕТА АНУНАК with its first quests passed (2 attempts
     /// each, 180 points for the first) and ПОСЛЕДНИЙ КОНФЕДЕРАТ.</summary>
     private static string withSave(string path, int ink, int money, int passed = 0, int timer = 7200, string quitTime = null) {
-        var data = new GameDataFrom213(quitTime ?? DateTime.Now.ToString("s"), timer, ink, money, null);
-        data.scenarios = new[] {
-            new ScenarioObjFrom213(ANUNAK, 0) {
-                quests = ANUNAK_QUESTS.Select((q, i) => new QuestObjFrom213(i + 1, q, i < passed ? 2 : 0, (i < passed).ToString(), null, null)).ToArray()
-            },
-            new ScenarioObjFrom213(CONFEDERATE, 0) { quests = new[] { new QuestObjFrom213(1, "Конфедерат", 0, "False", null, null) } }
-        };
-        write(path, data);
-        return path;
-    }
-
-    private static void write(string path, object save) {
-        using (FileStream file = File.Create(Path.Combine(path, SaveLoader.FILE_NAME))) {
-            new BinaryFormatter().Serialize(file, save);
-        }
+        return SavedGame.withSave(path, ink, money, new[] {
+            SavedGame.scenario(ANUNAK, ANUNAK_QUESTS, passed, attempts: 2), SavedGame.scenario(CONFEDERATE, new[] { "Конфедерат" })
+        }, timer, quitTime);
     }
 
     /// <summary>Asserts the prefs file holds these, given as key, stored value, key, stored value...</summary>
     private static void assertPrefs(string path, params string[] pairs) {
-        var saved = JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(Path.Combine(path, "PlayerPrefs.json")));
+        var saved = JsonSerializer.Deserialize<Dictionary<string, string>>(SavedGame.prefs(path));
         for (int i = 0; i < pairs.Length; i += 2) {
             Assert.Equal(pairs[i + 1], saved.GetValueOrDefault(pairs[i]));
         }
-    }
-
-    /// <summary>The screens that look printed, in order.</summary>
-    private static string[] looks(string output) {
-        return output.Split("screen ScenarioScene\n").Skip(1).ToArray();
     }
 
     [Fact]
@@ -64,7 +42,7 @@ public class StartTests {
         string tips = string.Join("\nlook\n", "NTTNNNNNNTN".Select(t => t == 'N' ? "click ButtonNextTip" : "click ButtonTip"));
         string output = GameRun.play(data, "look\nclick Пропустить\nlook\n" + tips + "\nlook\n"
             + "click Начать свою историю!\nlook\nfocus false\nwait 1\nquit", server.url);
-        string[] screens = looks(output);
+        string[] screens = GameRun.looks(output);
         Assert.Contains("sound MusicObjectContainer: planet_anunak", output);
         Assert.Contains("text Text: Как все началось...", screens[0]);
         foreach (string shown in new[] { "text ScenarioName: " + ANUNAK, "text AutorName: автор: Михаил (Орион)", "text ScenarioScore: 0",
@@ -105,7 +83,7 @@ public class StartTests {
         using var server = new ServerRun();
         // A 2.1.3 save (SaveLoader.GameData): converted, and the pass to the paid scenario granted.
         string old = dataFolder("2.1.3");
-        write(old, new SaveLoader.GameData(DateTime.Now.ToString("s"), 7200, 4, 60) {
+        SavedGame.write(old, new SaveLoader.GameData(DateTime.Now.ToString("s"), 7200, 4, 60) {
             scenarios = new[] {
                 new SaveLoader.ScenarioObj(ANUNAK, "", 0, "", "", false, "") {
                     quests = new[] { new SaveLoader.QuestObj(1, ANUNAK_QUESTS[0], 2, 0, "True", null, "", "", "") }
@@ -138,7 +116,7 @@ public class StartTests {
 
     [Fact]
     public void browsingStepsThroughTheScenariosAndWraps() {
-        string[] screens = looks(GameRun.play(GameRun.newDataFolder(), "InterfaceControl.switchScenario -1\nlook\n"
+        string[] screens = GameRun.looks(GameRun.play(GameRun.newDataFolder(), "InterfaceControl.switchScenario -1\nlook\n"
             + "InterfaceControl.switchScenario 1\nlook\nInterfaceControl.switchScenario 1\nlook\nquit"));
         // Unavailable: tinted, neither the picture nor the info button clickable.
         Assert.Contains("text ScenarioName: ЛЕДЯНАЯ ПУСТОШЬ", screens[0]);
@@ -161,7 +139,7 @@ public class StartTests {
     public void aPaidScenarioOpensOnlyWithAPassBoughtForEssence() {
         using var server = new ServerRun();
         string rich = withSave(dataFolder(), 5, 400);
-        string[] screens = looks(GameRun.play(rich, "InterfaceControl.switchScenario 1\nInterfaceControl.scenarioClick\nlook\n"
+        string[] screens = GameRun.looks(GameRun.play(rich, "InterfaceControl.switchScenario 1\nInterfaceControl.scenarioClick\nlook\n"
             + "click Получить пропуск за 350\nlook\nclick Да\nlook\nclick Играть\nlook\nfocus false\nwait 1\nquit", server.url));
         Assert.Contains("animator CanvasInfo: show", screens[0]);
         Assert.DoesNotContain("Quest(Clone)", screens[0]);
@@ -183,7 +161,7 @@ public class StartTests {
 
     [Fact]
     public void questListUnlocksInOrderAndBackClosesLayerByLayer() {
-        string[] screens = looks(GameRun.play(withSave(dataFolder(), 5, 20, 1), "InterfaceControl.scenarioClick\nlook\n"
+        string[] screens = GameRun.looks(GameRun.play(withSave(dataFolder(), 5, 20, 1), "InterfaceControl.scenarioClick\nlook\n"
             + "click Остывший след\nlook\nclick Ночные страхи\nlook\nclick Отмена\nclick 180\nlook\nclick Ok\nclick ShowItems\nlook\n"
             + "AnimStarter.showScenarioInfo CanvasInfo\nAnimStarter.settingsClick PanelSettings\nlook\nkey Escape\nlook\n"
             + "InterfaceControl.buttonBackClick\nlook\nInterfaceControl.buttonBackClick\nlook\nkey Escape\nlook\nquit"));
@@ -216,7 +194,7 @@ public class StartTests {
             + "InterfaceControl.showLoveMessage\nlook\nclick Ok\nclick ButtonNewYear\nclick Ok\nlook\n"
             + "type TextPlayerName <\"Ann\">\nclick ButtonSaveNick\nclick Settings\nclick BackgroundImage\nwait 421\n"
             + "InterfaceControl.showHelpMessage 1\nlook\nquit");
-        string[] screens = looks(output);
+        string[] screens = GameRun.looks(output);
         Assert.Matches("result 0[.,]8", output);
         Assert.Matches("result 0[.,]6", output);
         Assert.Contains("text MessageText: Общее количество очков", screens[0]);
@@ -250,7 +228,7 @@ public class StartTests {
     public void inkRefillsByTheTimerAndIsAnnouncedWhenAway() {
         string data = withSave(dataFolder(reload: "1800"), 3, 20, timer: 5);
         string output = GameRun.play(data, "look\nwait 6\nlook\nfocus false\nfocus true\nwait 1800\nlook\nquit");
-        string[] screens = looks(output);
+        string[] screens = GameRun.looks(output);
         Assert.Contains("text IncText: 3/5", screens[0]);
         Assert.Matches("text IncTimeText: 00:00:0[1-5]", screens[0]);
         Assert.Contains("text IncText: 4/5", screens[1]);

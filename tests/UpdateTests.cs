@@ -1,4 +1,3 @@
-using System.Runtime.Serialization.Formatters.Binary;
 using Assets.Resources.Scripts.Controls;
 using Assets.Resources.Scripts.GameObjects.DeserializeClasses.till213;
 using Assets.Resources.Scripts.SaveLoad;
@@ -19,31 +18,16 @@ public class UpdateTests {
 
     /// <summary>A data folder as a player of that version leaves it: prefs and a save.</summary>
     private static string dataFolder(string version, int ink, int money, string limits, params string[] scenarios) {
-        string path = GameRun.newDataFolder();
-        File.WriteAllText(Path.Combine(path, "PlayerPrefs.json"), "{" + limits + "\"LAST_PLAYED_APP_VERSION\":\"s" + version
-            + "\",\"START_QUEST_PASSED\":\"sTrue\",\"USER_INFO_ALREADY_FORCED\":\"sTrue\"}");
-        var data = new GameDataFrom213(DateTime.Now.ToString(), 7200, ink, money, null);
-        data.scenarios = scenarios.Select(name => new ScenarioObjFrom213(name, 0) {
-            quests = new[] { new QuestObjFrom213(1, FIRST_QUEST[name], 2, "True", null, null) }
-        }).ToArray();
-        using (FileStream file = File.Create(Path.Combine(path, "QM_GAME_DATA.dat"))) {
-            new BinaryFormatter().Serialize(file, data);
-        }
-        return path;
+        return SavedGame.withSave(SavedGame.dataFolder(limits, version), ink, money,
+            scenarios.Select(name => SavedGame.scenario(name, new[] { FIRST_QUEST[name] }, 1, attempts: 2)).ToArray());
     }
 
     private static GameDataFrom213 saved(string path) {
-        using (FileStream file = File.OpenRead(Path.Combine(path, "QM_GAME_DATA.dat"))) {
-            return (GameDataFrom213)new BinaryFormatter().Deserialize(file);
-        }
+        return SavedGame.read<GameDataFrom213>(path, SaveLoader.FILE_NAME);
     }
 
     private static string[] savedNames(string path) {
         return saved(path).scenarios.Select(s => s.name).ToArray();
-    }
-
-    private static string prefs(string path) {
-        return File.ReadAllText(Path.Combine(path, "PlayerPrefs.json"));
     }
 
     private static readonly Lazy<string> engine = new Lazy<string>(() => {
@@ -61,7 +45,7 @@ public class UpdateTests {
         Assert.Contains("button Quest(Clone) [За стенами замка]", screen);
         Assert.Equal(new[] { NEW_SCENARIO, "ПЛАНЕТА АНУНАК", "ПОСЛЕДНИЙ КОНФЕДЕРАТ" }, savedNames(older));
         Assert.Equal(2, saved(older).scenarios[0].quests.Length);
-        Assert.Contains("\"LAST_PLAYED_APP_VERSION\":\"s2.1.7\"", prefs(older));
+        Assert.Contains("\"LAST_PLAYED_APP_VERSION\":\"s2.1.7\"", SavedGame.prefs(older));
 
         string current = dataFolder("2.1.7", 5, 20, "", "ПЛАНЕТА АНУНАК");
         GameRun.play(current, "quit");
@@ -80,8 +64,8 @@ public class UpdateTests {
         Assert.Contains("text Text: Обнаружено нарушение", screen);
         Assert.Contains("text IncText: 0/20", screen);
         Assert.Contains("text MoneyText: 0 x", screen);
-        Assert.Contains("\"BOTTLE_SIZE\":\"i20\"", prefs(data));
-        Assert.Contains("\"TIME_RELOAD\":\"i1800\"", prefs(data));
+        Assert.Contains("\"BOTTLE_SIZE\":\"i20\"", SavedGame.prefs(data));
+        Assert.Contains("\"TIME_RELOAD\":\"i1800\"", SavedGame.prefs(data));
         Assert.Equal(0, saved(data).money);
         Assert.Equal(0, saved(data).inc);
     }
@@ -94,8 +78,8 @@ public class UpdateTests {
         Assert.DoesNotContain("Обнаружено нарушение", screen);
         Assert.Contains("text IncText: 500/5", screen);
         Assert.Contains("text MoneyText: 3000 x", screen);
-        Assert.Contains("\"BOTTLE_SIZE\":\"i5\"", prefs(data));
-        Assert.Contains("\"TIME_RELOAD\":\"i7200\"", prefs(data));
+        Assert.Contains("\"BOTTLE_SIZE\":\"i5\"", SavedGame.prefs(data));
+        Assert.Contains("\"TIME_RELOAD\":\"i7200\"", SavedGame.prefs(data));
     }
 
     [Fact]
