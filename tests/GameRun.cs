@@ -10,6 +10,12 @@ public static class GameRun {
     /// <summary>A closed loopback port: the game's server is down unless a test starts it.</summary>
     public const string NO_SERVER = "http://127.0.0.1:9";
 
+    /// <summary>In-process tests too reach no address that the game names.</summary>
+    [System.Runtime.CompilerServices.ModuleInitializer]
+    internal static void noServerByDefault() {
+        Environment.SetEnvironmentVariable("GAME_SERVER_URL", NO_SERVER);
+    }
+
     public static string newDataFolder() {
         string path = Path.Combine(Path.GetTempPath(), "storygame-test-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(path);
