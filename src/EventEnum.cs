@@ -2,7 +2,8 @@
 /// Analytics events; the member name is the event name sent to the server. Some callers send an
 /// event by its number, so the positions are fixed: 0, 1, 5, 9, 11, 15 and 19.
 /// </summary>
-public enum EventEnum {
+public enum EventEnum
+{
     QUEST_STARTED,              // 0
     QUEST_PASSED,               // 1
     SHOPPING,

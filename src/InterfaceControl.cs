@@ -270,9 +270,9 @@ public class InterfaceControl : MonoBehaviour
         // frames in a row.
         if (Input.GetKey(KeyCode.Escape))
         {
-            // When no scene is paused, a quest is in progress. Leaving it asks for confirmation
-            // and resets the isPassed and isError params first.
-            if (SceneControl.pausingScene == TScenes.Nothing)
+            // During a quest, leaving it asks for confirmation and resets the isPassed and
+            // isError params first.
+            if (SceneControl.pausingScene == TScenes.QuestScene)
             {
                 SceneControl.setStringParam(SceneParameterEnum.isPassed, "false");
                 SceneControl.setStringParam(SceneParameterEnum.isError, "false");

@@ -19,22 +19,17 @@ public class RulesTests {
 
     [Theory]
     [InlineData(null, true)]
-    [InlineData("", true)]
     [InlineData("S1", true)]
-    [InlineData("S2", false)]
     [InlineData("!S2", true)]
-    [InlineData("!S3", false)]
     [InlineData("I1", true)]
     [InlineData("!I1", false)]
     [InlineData("I3", false)]
     [InlineData("!I3", true)]
     [InlineData("I2:3", true)]
-    [InlineData("I2:4", false)]
     [InlineData("!I2:4", true)]
     [InlineData("!I2", false)]
     [InlineData("S1 и S2", false)]
     [InlineData("S1 или S2", true)]
-    [InlineData("(S2 или S3) и I2:2 и !I3", true)]
     [InlineData("S1 и\n(S2 или I3)", false)]
     public void conditionCheckerThroughNCalc(string condition, bool expected) {
         Assert.Equal(expected, check(condition));

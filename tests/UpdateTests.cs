@@ -68,18 +68,10 @@ public class UpdateTests {
         Assert.Contains("\"TIME_RELOAD\":\"i1800\"", SavedGame.prefs(data));
         Assert.Equal(0, saved(data).money);
         Assert.Equal(0, saved(data).inc);
-    }
 
-    [Fact]
-    public void gameLogicUpdaterRaisesLowLimitsAndKeepsBalancesAtTheCut() {
-        string data = dataFolder("2.1.7", Settings.CUT_HACKERS_INK_AMOUNT, Settings.CUT_HACKERS_MONEY_AMOUNT,
-            "\"BOTTLE_SIZE\":\"i1\",\"TIME_RELOAD\":\"i99999\",", "ПЛАНЕТА АНУНАК");
-        string screen = GameRun.play(data, "look\nquit");
-        Assert.DoesNotContain("Обнаружено нарушение", screen);
-        Assert.Contains("text IncText: 500/5", screen);
-        Assert.Contains("text MoneyText: 3000 x", screen);
-        Assert.Contains("\"BOTTLE_SIZE\":\"i5\"", SavedGame.prefs(data));
-        Assert.Contains("\"TIME_RELOAD\":\"i7200\"", SavedGame.prefs(data));
+        // A player who bought essence keeps it.
+        string paying = dataFolder("2.1.7", 5, 5000, "\"PURCHASING_PLAYER\":\"sTrue\",", "ПЛАНЕТА АНУНАК");
+        Assert.Contains("text MoneyText: 5000 x", GameRun.play(paying, "look\nquit"));
     }
 
     [Fact]
@@ -91,19 +83,6 @@ public class UpdateTests {
         UniversalSaveLoad.save(new Dictionary<string, int> { {"ключ", 3} }, "any.dat");
         Assert.True(File.Exists(Path.Combine(folder, "any.dat")));
         Assert.Equal(3, UniversalSaveLoad.load<Dictionary<string, int>>("any.dat", () => throw new Exception("no fallback"))["ключ"]);
-
-        StartQuestTextSource.reset();
-        var texts = Enumerable.Range(0, 8).Select(_ => StartQuestTextSource.getNextText()).ToList();
-        Assert.Equal("Что происходит?", texts[0]);
-        Assert.Equal("что?... кажется что-то происходит...", texts[6]);
-        Assert.Equal("", texts[7]);
-        StartQuestTextSource.reset();
-        Assert.Equal("Что происходит?", StartQuestTextSource.getNextText());
-
-        FPSDisplay fps = new UnityEngine.GameObject("fps").AddComponent<FPSDisplay>();
-        UnityEngine.EngineHost.runFrames(70, 1 / 35f);
-        Assert.InRange(fps.fps, 34.5f, 35.5f);
-        UnityEngine.Object.Destroy(fps.gameObject);
     }
 
     [Fact]

@@ -3,7 +3,6 @@ namespace Assets.Resources.Scripts.Controls {
     /// Scenes by name: SceneControl loads and unloads a scene by the member name.
     /// </summary>
     public enum TScenes {
-        Nothing,
         ScenarioScene,
         QuestScene,
         ShopScene,

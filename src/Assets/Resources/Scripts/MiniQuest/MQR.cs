@@ -550,7 +550,7 @@ namespace Assets.Resources.Scripts.MiniQuest
 
             // The save runs while the current step id is already the last entry of passedSteps,
             // which loadLastForkPoint relies on.
-            forkPoint.items = getCurrentItems();
+            forkPoint.items = currentItems.Select(item => new ChangedItemObj(item)).ToArray();
             forkPoint.passedSteps = getStringPassedSteps();
             textHistoryOnLastFork = textHistory;
         }

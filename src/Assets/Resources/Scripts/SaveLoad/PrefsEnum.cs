@@ -1,9 +1,11 @@
-namespace Assets.Resources.Scripts.SaveLoad {
+namespace Assets.Resources.Scripts.SaveLoad
+{
     /// <summary>
     /// PlayerPrefs keys: the member name (ToString) is the stored key, so renaming one loses saved
     /// values.
     /// </summary>
-    public enum PrefsEnum {
+    public enum PrefsEnum
+    {
         FIRST_START,
         TEXT_SIZE,
         MUSIC_VOLUME,

@@ -1,13 +1,16 @@
 using System.Collections.Generic;
 using Assets.Resources.Scripts.Controls;
 
-namespace Assets.Resources.Scripts.Utils {
-    public static class SecurityUtil {
+namespace Assets.Resources.Scripts.Utils
+{
+    public static class SecurityUtil
+    {
         /// <summary>
         /// Reaction to detected tampering: reports INCOME_CHEATING with the reason and warns the
         /// player, as GameControl does for a cheated clock. The balance is left as it is.
         /// </summary>
-        public static void hackReaction(string reason) {
+        public static void hackReaction(string reason)
+        {
             AnalyticsClient.sendEvent(EventEnum.INCOME_CHEATING, new Dictionary<string, string> {
                 {"reason", reason}
             });

@@ -1,12 +1,13 @@
 using System.Collections.Generic;
 
-namespace Assets.Resources.Scripts.MiniQuest.Structure {
+namespace Assets.Resources.Scripts.MiniQuest.Structure
+{
     /// <summary>
     /// A quest graph: steps by id, starting at getStartStep, with the descriptions of its items.
     /// </summary>
-    public interface IMiniQuest {
+    public interface IMiniQuest
+    {
         string name { get; }
-        string description { get; }
         MiniStep getStartStep();
         MiniStep getStep(int stepId);
         List<ItemObj> getItemsDescriptions();
