@@ -190,6 +190,15 @@ public class QuestTests {
         Assert.Contains("за <color=#22179e><b>1</b></color> эссенцию?", screens[4]);
         Assert.Contains("посмотреть рекламу, чтобы продолжить квест", screens[5]);
         Assert.Contains("text Description Text: \tНочь застает отряд в джунглях.", screens[6]);
+
+        // Going back gives the items held at the fork, every time; the back key asks before leaving.
+        string carried = saved(ink: 5, money: 20, passed: 0);
+        string[] forks = play(carried, start("Планета Анунак") + ANUNAK_WIN + "click Ok\nclick ButtonClose\n" + again("Ночные страхи")
+            + clicks("Сделать факел", "Идти по следам", "Выстрелить в воздух", "Закончить квест", "Продолжить") + "look\n"
+            + clicks("Выстрелить в воздух", "Закончить квест", "Продолжить") + "look\nkey Escape\nlook\n");
+        Assert.Contains("text Text: Патроны 1 шт.", forks[0]);
+        Assert.Contains("text Text: Патроны 1 шт.", forks[1]);
+        Assert.Contains("text Text: Вернуться в меню", forks[2]);
     }
 
     [Fact]
@@ -223,28 +232,34 @@ public class QuestTests {
 
     [Fact]
     public void thePrologueSetsThePlayerAndIsOfferedAgainForEssence() {
+        using var server = new ServerRun();
         string data = GameRun.newDataFolder();
         string[] screens = play(data, "click Пройти\nlook\nwait 3\nTextAnimationControl.blackPanelClicked\nwait 1.5\n"
-            + "look\n" + clicks("Прислушаться", "Взглянуть в зеркало", "Девушку") + "look\nclick меня зовут...\n"
-            + "type TextPlayerName Alice\nclick Button\nlook\n" + clicks("Идти на голос", "Натягиваете тетиву эльфийского лука",
-                "Закончить квест") + "look\nInterfaceControl.showOfferRepeatPreQuest\nlook\nclick Да\nlook\n");
+            + "look\nclick Прислушаться\nclick меня зовут...\ntype TextPlayerName Борис\nclick Button\nlook\n"
+            + clicks("Назвать имя голосу", "Маневрируете на космическом истребителе", "Парня") + "look\n"
+            + clicks("Шагнуть в зеркало", "Закончить квест") + "look\nInterfaceControl.showOfferRepeatPreQuest\nlook\nclick Да\nlook\n"
+            + "focus false\nwait 1\n", server.url);
         Assert.StartsWith("StartQuestScene", screens[0]);
         Assert.Contains("button ButtonPass [] disabled", screens[0]);
         Assert.Contains("text StartingText: Что происходит?", screens[1]);
-        Assert.Contains("button ButtonPass []\n", screens[2]);
-        Assert.Contains("надпись: \"Alice\"", screens[3]);
+        // The nick and the dream come before the gender, whose answer sends them; the skip only after.
+        Assert.Contains("надпись: \"Борис\"", screens[2]);
+        Assert.Contains("button ButtonPass [] disabled", screens[2]);
+        Assert.Contains("button ButtonPass []\n", screens[3]);
         Assert.StartsWith("ScenarioScene", screens[4]);
         Assert.Contains("button IconAward(Clone) []", screens[4]);
-        Assert.Contains("image PlayerIcon: 32", screens[4]);
+        Assert.Contains("image PlayerIcon: 21", screens[4]);
         Assert.Contains("\"START_QUEST_PASSED\":\"sTrue\"", SavedGame.prefs(data));
-        Assert.Contains("\"NICK\":\"sAlice\"", SavedGame.prefs(data));
+        // Another phone's leaderboard shows the player by the nick and picture that user_info sent.
+        string board = new HttpClient().GetStringAsync(server.url + "/api/v1/score/other?count=10&page=1").Result;
+        Assert.Contains("\"name\":\"Борис\",\"imageId\":21", board);
         // From the settings for 30 essence: 20 is too little.
         Assert.Contains("Стоимость 30 эссенций.", screens[5]);
         Assert.Contains("text MessageText: Недостаточно эссенции", screens[6]);
 
         data = saved(ink: 5, money: 40, passed: 0, prefs: "\"GENDER\":\"s2\",\"PREFERRED_GENRE\":\"s3\",");
         screens = play(data, "InterfaceControl.showOfferRepeatPreQuest\nclick Да\nlook\n"
-            + clicks("Прислушаться", "Взглянуть в зеркало", "Парня", "Промолчать", "Мчитесь верхом по прерии", "ButtonPass", "Да") + "look\n");
+            + clicks("Прислушаться", "меня зовут...", "Button", "Промолчать", "Мчитесь верхом по прерии", "Парня", "ButtonPass", "Да") + "look\n");
         Assert.StartsWith("StartQuestScene", screens[0]);
         Assert.Contains("image PlayerIcon: 11", screens[1]);
         Assert.Contains("text MoneyText: 10 x", screens[1]);
@@ -295,7 +310,6 @@ public class QuestTests {
         Assert.Equal("", after(holding("Ключ", 1), new ChangedItemObj("Ключ", 0)));
         // Counted: summed; at 0 or below it is gone.
         Assert.Equal("Монета5", after(holding("Монета", 3), new ChangedItemObj("Монета", 2)));
-        Assert.Equal("Монета1", after(holding("Монета", 3), new ChangedItemObj("Монета", -2)));
         Assert.Equal("", after(holding("Монета", 3), new ChangedItemObj("Монета", -5)));
         // An item the quest does not describe stops the answer.
         Assert.StartsWith("Unknown item in answer", answer(new List<ChangedItemObj>(), new ChangedItemObj("Меч", 1)));

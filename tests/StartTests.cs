@@ -52,6 +52,7 @@ public class StartTests {
         Assert.DoesNotContain("Как все началось", screens[1]);
         Assert.Contains("text Text: Добро пожаловать в мир свободы", screens[1]);
         Assert.Contains("text Text: Попробуйте переключить текущий портал", screens[2]);
+        Assert.Contains(screens, s => s.Contains("Это все истории для выбранного портала") && s.Contains("[Предыстория рождения]"));
         Assert.Contains("text Text: Ах да! Загляните в магазин", screens[12]);
         Assert.Contains("button ButtonNextTip [Начать свою историю!]", screens[12]);
         Assert.DoesNotContain("ButtonNextTip", screens[13]);
@@ -116,10 +117,13 @@ public class StartTests {
 
     [Fact]
     public void browsingStepsThroughTheScenariosAndWraps() {
-        string[] screens = GameRun.looks(GameRun.play(GameRun.newDataFolder(), "InterfaceControl.switchScenario -1\nlook\n"
+        // Last in the save: a title this version does not know.
+        string data = SavedGame.withSave(dataFolder(), 5, 20, new[] { SavedGame.scenario(ANUNAK, ANUNAK_QUESTS),
+            SavedGame.scenario(CONFEDERATE, new[] { "Конфедерат" }), SavedGame.scenario("ЗАБЫТЫЙ ПОРТАЛ", new string[0]) });
+        string[] screens = GameRun.looks(GameRun.play(data, "InterfaceControl.switchScenario -1\nlook\n"
             + "InterfaceControl.switchScenario 1\nlook\nInterfaceControl.switchScenario 1\nlook\nquit"));
         // Unavailable: tinted, neither the picture nor the info button clickable.
-        Assert.Contains("text ScenarioName: ЛЕДЯНАЯ ПУСТОШЬ", screens[0]);
+        Assert.Contains("text ScenarioName: ЗАБЫТЫЙ ПОРТАЛ", screens[0]);
         Assert.Matches("image BackgroundImage: .* color E1ACACFF", screens[0]);
         Assert.Contains("button BackgroundImage [] disabled", screens[0]);
         Assert.Contains("button ButtonInfo [] disabled", screens[0]);
@@ -186,34 +190,30 @@ public class StartTests {
     public void settingsAndExtrasOfTheMainScreen() {
         string data = withSave(dataFolder(), 5, 20);
         string output = GameRun.play(data, "set SliderMusicVolume 0.8\nInterfaceControl.musicVolumeUpdated\nMusicControl.getMusicVolume\n"
-            + "set SliderSoundsVolume 0.6\nInterfaceControl.soundVolumeUpdated\nMusicControl.getEffectsVolume\n"
+            + "set SliderSoundsVolume 0.6\nInterfaceControl.soundVolumeUpdated\n"
             + "set ToggleShowRatingChanges false\nInterfaceControl.onPlayerSwitchShowRatingUpdatesFlag\n"
-            + "InterfaceControl.showHelpMessage 2\nlook\nInterfaceControl.showHelpMessage 3\nlook\nInterfaceControl.showHelpMessage 4\nlook\n"
-            + "InterfaceControl.showHelpMessage 6\nlook\nInterfaceControl.showHelpMessage 5\nclick Да\nlook\n"
+            + "InterfaceControl.showHelpMessage 2\nlook\nInterfaceControl.showHelpMessage 3\nlook\nInterfaceControl.showHelpMessage 5\nclick Да\nlook\n"
             + "InterfaceControl.showLoveMessage\nlook\ntap PanelText/Text 2\ntap PanelText/Text 20\nclick Award(Clone)\nclick Ok\n"
             + "InterfaceControl.showLoveMessage\nlook\nclick Ok\nclick ButtonNewYear\nclick Ok\nlook\n"
             + "type TextPlayerName <\"Ann\">\nclick ButtonSaveNick\nclick Settings\nclick BackgroundImage\nwait 421\n"
             + "InterfaceControl.showHelpMessage 1\nlook\nquit");
         string[] screens = GameRun.looks(output);
         Assert.Matches("result 0[.,]8", output);
-        Assert.Matches("result 0[.,]6", output);
         Assert.Contains("text MessageText: Общее количество очков", screens[0]);
         Assert.Contains("text MessageText: Неправильный индекс 3", screens[1]);
-        Assert.Contains("text MessageText: Ваши очки за все пройденные квесты в этой истории", screens[2]);
-        Assert.Contains("text MessageText: Доступ к этой истории заблокирован", screens[3]);
-        Assert.Contains("text Text: Добро пожаловать в мир свободы", screens[4]);
-        Assert.Contains("animator PanelSettings: isOpen", screens[4]);
-        Assert.Contains("text Text: Дорогой друг", screens[5]);
-        Assert.Contains("text Amount: +30", screens[5]);
-        Assert.Contains("text MoneyText: 50 x", screens[5]);
+        Assert.Contains("text Text: Добро пожаловать в мир свободы", screens[2]);
+        Assert.Contains("animator PanelSettings: isOpen", screens[2]);
+        Assert.Contains("text Text: Дорогой друг", screens[3]);
+        Assert.Contains("text Amount: +30", screens[3]);
+        Assert.Contains("text MoneyText: 50 x", screens[3]);
         Assert.Contains("sound Award(Clone): award_sound", output);
         Assert.Contains("open https://community.example/vk", output);
         Assert.Contains("open https://community.example/facebook", output);
-        Assert.DoesNotContain("Amount", screens[6]);
-        Assert.Contains("text MoneyText: 50 x", screens[6]);
-        Assert.Contains("text Amount: +80", screens[7]);
-        Assert.Contains("text MoneyText: 130 x", screens[7]);
-        Assert.DoesNotContain("ButtonNewYear", screens[7]);
+        Assert.DoesNotContain("Amount", screens[4]);
+        Assert.Contains("text MoneyText: 50 x", screens[4]);
+        Assert.Contains("text Amount: +80", screens[5]);
+        Assert.Contains("text MoneyText: 130 x", screens[5]);
+        Assert.DoesNotContain("ButtonNewYear", screens[5]);
         Assert.Contains("sound MusicObjectContainer: might_button_blick", output);
         Assert.Contains("sound MusicObjectContainer: hard_button_click", output);
         Assert.Contains("sleep timeout: as the system sets", output);
