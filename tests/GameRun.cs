@@ -47,7 +47,6 @@ public static class GameRun {
             game.Kill(true);
             throw new TimeoutException("the game did not end; log:\n" + log);
         }
-        lastLog = log.ToString();
         return screen.Result;
     }
 
@@ -56,7 +55,4 @@ public static class GameRun {
     public static string[] looks(string output) {
         return Regex.Split(output, @"^screen (?=\w+Scene\r?$)", RegexOptions.Multiline).Skip(1).ToArray();
     }
-
-    /// <summary>What the last launch wrote to standard error (Debug logs).</summary>
-    public static string lastLog = "";
 }

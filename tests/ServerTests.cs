@@ -1,4 +1,3 @@
-using System.Reflection;
 using System.Text;
 using Assets.Resources.Scripts.GameObjects.InterfaceShortScripts;
 using Xunit;
@@ -56,6 +55,8 @@ public class ServerTests {
         GameRun.play(data, SKIP + SEND + "quit");
         Assert.False(registered(data));
         Assert.Equal(new[] { "player_info_set", "SESSION" }, SavedGame.unsentEvents(data).Select(e => e.eventName));
+        // The first session starts at the launch, when the phone gives the app focus.
+        Assert.InRange(DateTime.Parse(SavedGame.unsentEvents(data)[1].parameters["start"], System.Globalization.CultureInfo.InvariantCulture), DateTime.Now.AddMinutes(-2), DateTime.Now);
 
         // The server is up: a passed quest forces the send; the device registers once and then
         // uploads the saved events with the new ones; a focus loss sends what came after.
@@ -90,9 +91,11 @@ public class ServerTests {
         using var server = new ServerRun();
         seedPlayers(server, 24, 10);
         string data = GameRun.newDataFolder();
-        string screen = GameRun.play(data, SKIP + SEND + RATING + "look\nclick 21\nlook\n"
-            + "RatingPresenter.requestInfo -1\nlook\nRatingPresenter.requestInfo 0\nRatingPresenter.requestInfo 1\n"
-            + "RatingPresenter.requestInfo -2\ntype InputFieldPage 1\nlook\nRatingPresenter.buttonBackPressed\nlook\nquit", server.url);
+        // Moves stop at the first and last page; a typed page out of range or not a number is clamped.
+        string screen = GameRun.play(data, SKIP + SEND + RATING + "look\nclick 21\nlook\nRatingPresenter.requestInfo 1\n"
+            + "RatingPresenter.requestInfo -1\nlook\nRatingPresenter.requestInfo 0\nRatingPresenter.requestInfo -1\nRatingPresenter.requestInfo 1\n"
+            + "RatingPresenter.requestInfo -2\ntype InputFieldPage 99\ntype InputFieldPage 1\nlook\ntype InputFieldPage 0\ntype InputFieldPage abc\n"
+            + "RatingPresenter.buttonBackPressed\nlook\nquit", server.url);
         string[] shown = GameRun.looks(screen);
         // The player is 25th of 25: page 3, own row with the local nick and picture.
         Assert.StartsWith("RatingScene", shown[0]);
@@ -108,7 +111,7 @@ public class ServerTests {
         Assert.DoesNotContain("Профиль игрока", shown[2]);
         Assert.Contains("text Position: 1\ntext Score: 240", shown[3]);
         Assert.StartsWith("ScenarioScene", shown[4]);
-        Assert.Equal(new[] { "-1", "2", "1", "2", "3", "1" }, scorePages(server));
+        Assert.Equal(new[] { "-1", "2", "1", "2", "3", "3", "1", "1", "1" }, scorePages(server));
 
         // Three players pass him: the next visit tells he fell by three positions.
         seedPlayers(server, 3, 5);
@@ -124,22 +127,22 @@ public class ServerTests {
         Assert.Contains("text Text: Временные неполадки на сервере", screen);
         Assert.Contains(lines(server, l => l.Any(x => x.Contains("/batch"))), l => l.Contains("/batch 200") && events(l).Contains("ERROR"));
 
-        // Caught twice tampering: the server leaves him out; the list is still shown.
-        screen = GameRun.play(GameRun.newDataFolder(), SKIP + "SecurityUtil.hackReaction 1\nSecurityUtil.hackReaction 1\n"
-            + SEND + RATING + "look\nquit", server.url);
+        // Caught twice tampering (a clock set back and a balance no play reaches): the server leaves him out; the list is still shown.
+        string caught = SavedGame.withSave(SavedGame.dataFolder("\"BOTTLE_SIZE\":\"i5\","), 0, 5000,
+            new[] { SavedGame.scenario("ПЛАНЕТА АНУНАК", new[] { "Планета Анунак" }) }, quitTime: DateTime.Now.AddHours(11).ToString("s"));
+        screen = GameRun.play(caught, SEND + RATING + "look\nquit", server.url);
         Assert.Contains("text Text: Рейтинг отключен", screen);
         Assert.Contains("text Position: 1\n", screen);
     }
 
     [Fact]
     public void internetCheckerAnswersFromTheServer() {
-        const string CHECK = SKIP + RATING + "look\nwait 7\nlook\nInternetChecker.updateInternetStatus 1\nInternetChecker.get_internetAvailable\nquit";
+        const string CHECK = SKIP + RATING + "look\nwait 7\nlook\nquit";
         string url, screen;
         using (var server = new ServerRun()) {
             url = server.url;
             screen = GameRun.play(GameRun.newDataFolder(), CHECK, url);
         }
-        Assert.Contains("result True", screen);
         Assert.DoesNotContain("Плохое соединение", screen);
         Assert.DoesNotContain("LoadingSymbol", screen);
         // Stopped: the board keeps loading, and after 7 seconds tells of a bad connection.
@@ -147,33 +150,22 @@ public class ServerTests {
         Assert.Contains("image LoadingSymbol: loading", shown[0]);
         Assert.DoesNotContain("LoadingSymbol", shown[1]);
         Assert.Contains("text Text: Плохое соединение", shown[1]);
-        Assert.Contains("result False", screen);
     }
 
     [Fact]
-    public void batchJsonIsBuiltByHand() {
-        MethodInfo convert = typeof(AnalyticsClient).GetMethod("convertEventsToJson", BindingFlags.NonPublic | BindingFlags.Static);
-        var events = new List<AnalyticsClient.Event> {
-            new AnalyticsClient.Event { eventName = "A", parameters = new Dictionary<string, string> { { "event_name", "A" }, { "n", "1" } } },
-            new AnalyticsClient.Event { eventName = "B", parameters = new Dictionary<string, string> { { "event_name", "B" } } },
-        };
-        Assert.Equal("{ \"events\":[{\"event_name\":\"A\", \"n\":\"1\"}, {\"event_name\":\"B\"}]}", convert.Invoke(null, new object[] { events }));
-        Assert.Equal("{ \"events\":[]}", convert.Invoke(null, new object[] { new List<AnalyticsClient.Event>() }));
-    }
-
-    [Fact]
-    public void pagesStayWithinOneAndTotalPage() {
-        using var server = new ServerRun();
-        seedPlayers(server, 24, 10);
-        // Not yet registered, so not ranked: the first page is shown.
-        string screen = GameRun.play(GameRun.newDataFolder(), SKIP + RATING + "RatingPresenter.requestInfo -1\nRatingPresenter.requestInfo 0\n"
-            + "RatingPresenter.requestInfo -2\nRatingPresenter.requestInfo 1\nlook\ntype InputFieldPage 99\nlook\n"
-            + "type InputFieldPage 0\nlook\ntype InputFieldPage abc\nlook\nquit", server.url);
-        string[] shown = GameRun.looks(screen);
-        Assert.Contains("input InputFieldPage: 3", shown[0]);
-        Assert.Contains("input InputFieldPage: 3", shown[1]);
-        Assert.Contains("input InputFieldPage: 1", shown[2]);
-        Assert.Contains("input InputFieldPage: 1", shown[3]);
-        Assert.Equal(new[] { "-1", "3", "3", "1", "1" }, scorePages(server));
+    public void serverKeepsItsPlayersOverARestart() {
+        string store = Path.Combine(GameRun.newDataFolder(), "game-server.json"), data = GameRun.newDataFolder();
+        using (var server = new ServerRun(store)) {
+            seed(server, "phone1", "Игрок1", 40);
+            GameRun.play(data, SKIP + SEND + "quit", server.url);
+            Assert.Contains(lines(server, l => l.Any(x => x.Contains("/batch"))), l => l.Contains("/batch 200"));
+        }
+        // Restarted on the same file: the device's batch is taken and both players are ranked.
+        using (var server = new ServerRun(store)) {
+            string screen = GameRun.play(data, SEND + RATING + "look\nquit", server.url);
+            Assert.Contains(lines(server, l => l.Any(x => x.Contains("/batch"))), l => l.Contains("/batch 200 SESSION"));
+            Assert.Contains("text Position: 1\ntext Score: 40\nimage Image: 30\ntext Name: Игрок1", screen);
+            Assert.Contains("text Position: 2\ntext Score: 0\nimage Image: 61\ntext Name: " + PlayerNickSaver.DEFAUL_PLAYER_NICK, screen);
+        }
     }
 }

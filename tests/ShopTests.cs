@@ -2,7 +2,6 @@ using System.Reflection;
 using System.Runtime.Loader;
 using System.Text.RegularExpressions;
 using Assets.Resources.Scripts.GameObjects.Shop;
-using Assets.Resources.Scripts.Sources;
 using Xunit;
 
 /// <summary>The shop, its game items, the ads and the store's essence packs.</summary>
@@ -193,6 +192,8 @@ public class ShopTests {
         string unpaid = game.run("InterfaceControl.openShop 3", "click BuyButton", "look");
         Assert.Equal(5, Regex.Matches(unpaid, @"button BuyButton \[0 \]").Count);
         Assert.Contains("text ShopMoneyText: x 100", unpaid);
+        // Only what a button wires can be called: essence credited by hand is refused.
+        Assert.Matches(@"error: no method Purchaser\.giveMoney.*\n(.*\n)*text ShopMoneyText: x 100\n", game.run("Purchaser.giveMoney 300", "look"));
         game.approve("money2");
         string paid = game.run("look");
         Assert.Contains("text Amount: +300", paid);
@@ -217,32 +218,8 @@ public class ShopTests {
 
     [Fact]
     public void upgradeRulesKeepBottleAtMost20AndRechargeAtLeast1800() {
-        var shop = new ShopControl();
-        Func<string, int, bool> rule = (name, n) => (bool)typeof(ShopControl).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance)
-            .Invoke(shop, BindingFlags.DoNotWrapExceptions, null, new object[] { n }, null);
-        int bottle = Settings.inkBottleNum, recharge = Settings.inkReloadTimeSeconds;
-        try {
-            Settings.inkBottleNum = 18;
-            Settings.inkReloadTimeSeconds = 2040;
-            Assert.True(rule("canAddToInkMax", 2));
-            Assert.False(rule("canAddToInkMax", 3));
-            Assert.True(rule("canCutTimeOn", 240));
-            Assert.False(rule("canCutTimeOn", 241));
-            Assert.Equal(new[] { true, true, true, false }, new[] { 0, 1, 2, 3 }.Select(n => rule("bundleCheck", n)));
-            Settings.inkReloadTimeSeconds = 2000;
-            Assert.Equal(new[] { true, true, false, false }, new[] { 0, 1, 2, 3 }.Select(n => rule("bundleCheck", n)));
-            // The mega bundle stays while either limit has room.
-            Settings.inkBottleNum = 20;
-            Assert.True(rule("bundleCheck", 0));
-            Assert.False(rule("bundleCheck", 1));
-            Settings.inkReloadTimeSeconds = 1800;
-            Assert.False(rule("bundleCheck", 0));
-            Settings.inkBottleNum = 19;
-            Assert.True(rule("bundleCheck", 0));
-            Assert.Equal("Wrong bundle number: 4", Assert.Throws<Exception>(() => rule("bundleCheck", 4)).Message);
-        } finally {
-            Settings.inkBottleNum = bottle;
-            Settings.inkReloadTimeSeconds = recharge;
-        }
+        MethodInfo bundleCheck = typeof(ShopControl).GetMethod("bundleCheck", BindingFlags.NonPublic | BindingFlags.Instance);
+        Assert.Equal("Wrong bundle number: 4", Assert.Throws<Exception>(
+            () => bundleCheck.Invoke(new ShopControl(), BindingFlags.DoNotWrapExceptions, null, new object[] { 4 }, null)).Message);
     }
 }

@@ -1,6 +1,8 @@
 // Stands in for the game's server (analytics and leaderboard): answers on 127.0.0.1 what
-// AnalyticsClient and ScoreClient call; any other call gets 404. Data is kept in memory only.
-// Usage: GameServer [port] (else GAME_SERVER_PORT, else 0 = a free port); serves until killed.
+// AnalyticsClient and ScoreClient call; any other call gets 404. The devices and their events
+// are kept in the storage file, when one is given, so a restart knows its players.
+// Usage: GameServer [port] [storage file] (else GAME_SERVER_PORT, else 0 = a free port; else
+// GAME_SERVER_STORE, else memory only); serves until killed.
 // Standard output: first "listening http://127.0.0.1:PORT/", then one line a request:
 // "METHOD /path?query STATUS", and for a batch the event names after it, comma-separated.
 using System.Globalization;
@@ -22,7 +24,10 @@ listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
 listener.Start();
 Console.WriteLine("listening http://127.0.0.1:" + port + "/");
 
-var devices = new Dictionary<string, Device>();
+string store = args.Length > 1 ? args[1] : Environment.GetEnvironmentVariable("GAME_SERVER_STORE");
+var stored = new JsonSerializerOptions { IncludeFields = true };
+var devices = File.Exists(store) ? JsonSerializer.Deserialize<Dictionary<string, Device>>(File.ReadAllText(store), stored)
+    : new Dictionary<string, Device>();
 while (true) {
     HttpListenerContext ctx = listener.GetContext();
     HttpListenerRequest req = ctx.Request;
@@ -34,16 +39,12 @@ while (true) {
         if (api && p.Length == 4 && p[2] == "register" && req.HttpMethod == "GET") {
             if (!devices.ContainsKey(p[3])) {
                 devices[p[3]] = new Device { id = devices.Count + 1 };
+                save();
             }
-            devices[p[3]].appVersion = req.QueryString["app_version"];
             status = 200;
             body = "registered";
         } else if (api && p.Length == 5 && p[2] == "event" && p[4] == "batch" && req.HttpMethod == "POST") {
             string text = new StreamReader(req.InputStream, Encoding.UTF8).ReadToEnd();
-            // Taken also form-encoded, as an engine's string Post may send it.
-            if (!text.TrimStart().StartsWith("{")) {
-                text = WebUtility.UrlDecode(text);
-            }
             var events = JsonSerializer.Deserialize<Dictionary<string, List<Dictionary<string, string>>>>(text)["events"];
             names = " " + string.Join(",", events.Select(e => e.GetValueOrDefault("event_name")));
             if (devices.TryGetValue(p[3], out Device d)) {
@@ -53,6 +54,7 @@ while (true) {
                         d.events.Add(e);
                     }
                 }
+                save();
                 status = 200;
                 body = "stored " + events.Count;
             } else {
@@ -76,6 +78,13 @@ while (true) {
         ctx.Response.Close();
     } catch (Exception) {
         // The listener answered itself (e.g. 411 for a POST without a length) or the caller left.
+    }
+}
+
+// Written after every change, so stopping the stand-in loses nothing.
+void save() {
+    if (!string.IsNullOrEmpty(store)) {
+        File.WriteAllText(store, JsonSerializer.Serialize(devices, stored));
     }
 }
 
@@ -110,7 +119,6 @@ string score(string uuid, int count, int page) {
 
 class Device {
     public int id;
-    public string appVersion;
     public List<Dictionary<string, string>> events = new List<Dictionary<string, string>>();
     public HashSet<string> guids = new HashSet<string>();
 

@@ -5,10 +5,6 @@ namespace UnityEngine {
     }
 
     public class AsyncOperation : YieldInstruction {
-        public virtual bool isDone { get; protected internal set; }
-
-        public float progress {
-            get { return isDone ? 1f : 0f; }
-        }
+        internal virtual bool isDone { get; }
     }
 }

@@ -1,7 +1,6 @@
 // Stand-in for Unity's engine (UnityEngine): the engine's internal state. Live objects and scripts,
 // coroutines, the destroy queue, scene loading and one frame of the player loop.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -45,29 +44,22 @@ namespace UnityEngine {
             return found;
         }
 
-        /// <summary>Calls a lifecycle method if the script has one; an exception is logged. A Start
-        /// that returns an IEnumerator runs as a coroutine.</summary>
+        /// <summary>Calls a lifecycle method if the script has one; an exception is logged.</summary>
         internal static void call(MonoBehaviour script, string name, params object[] args) {
             MethodInfo m = method(script.GetType(), name);
             if (m == null || m.GetParameters().Length != args.Length) {
                 return;
             }
             try {
-                object result = m.Invoke(script, BindingFlags.DoNotWrapExceptions, null, args, null);
-                if (result is IEnumerator routine) {
-                    script.StartCoroutine(routine);
-                }
+                m.Invoke(script, BindingFlags.DoNotWrapExceptions, null, args, null);
             } catch (Exception e) {
-                Debug.LogException(e);
+                Debug.LogError(e);
             }
         }
 
         internal static void awake(MonoBehaviour script) {
             script.awoken = true;
             call(script, "Awake");
-            if (script.enabled && !script.destroyed && script.gameObject.activeInHierarchy) {
-                call(script, "OnEnable");
-            }
         }
 
         /// <summary>Runs the Awake calls held back while a builder ran.</summary>
@@ -84,21 +76,20 @@ namespace UnityEngine {
             }
         }
 
-        internal static void activationChanged(GameObject go, bool nowActive) {
+        /// <summary>The object became active: its scripts and those of its active children awake.</summary>
+        internal static void activated(GameObject go) {
             foreach (MonoBehaviour script in go.components.OfType<MonoBehaviour>().ToList()) {
-                if (nowActive && !script.awoken) {
+                if (!script.awoken) {
                     if (building > 0) {
                         pendingAwake.Add(script);
                     } else {
                         awake(script);
                     }
-                } else if (script.awoken && script.enabled) {
-                    call(script, nowActive ? "OnEnable" : "OnDisable");
                 }
             }
             foreach (Transform child in go.transform.children.ToList()) {
                 if (child.gameObject.selfActive) {
-                    activationChanged(child.gameObject, nowActive);
+                    activated(child.gameObject);
                 }
             }
         }
@@ -125,14 +116,7 @@ namespace UnityEngine {
                 foreach (Transform child in go.transform.children.ToList()) {
                     destroyNow(child.gameObject);
                 }
-                bool active = go.activeInHierarchy;
                 foreach (Component c in go.components.ToList()) {
-                    if (c is MonoBehaviour script && script.awoken) {
-                        if (active && script.enabled) {
-                            call(script, "OnDisable");
-                        }
-                        call(script, "OnDestroy");
-                    }
                     c.destroyed = true;
                     components.Remove(c);
                 }
@@ -140,9 +124,6 @@ namespace UnityEngine {
                 go.destroyed = true;
                 objects.Remove(go);
             } else if (obj is Component component) {
-                if (component is MonoBehaviour script && script.awoken) {
-                    call(script, "OnDestroy");
-                }
                 component.destroyed = true;
                 component.gameObject.components.Remove(component);
                 components.Remove(component);
@@ -151,61 +132,40 @@ namespace UnityEngine {
 
         internal static void unloadScene(SceneRecord scene) {
             scenes.Remove(scene);
-            scene.loaded = false;
             foreach (GameObject go in objects.Where(o => o.transform.parent is null && o.ownScene == scene).ToList()) {
                 destroyNow(go);
             }
         }
 
         internal static void loadScene(string name, LoadSceneMode mode) {
-            if (mode == LoadSceneMode.Single) {
-                foreach (SceneRecord old in scenes.ToList()) {
-                    unloadScene(old);
-                }
-            }
-            SceneRecord scene = new SceneRecord { name = name, loaded = true };
+            SceneRecord scene = new SceneRecord { name = name };
             scenes.Add(scene);
             if (sceneBuilders.TryGetValue(name, out Action build)) {
                 building++;
                 try {
                     build();
                 } catch (Exception e) {
-                    Debug.LogException(e);
+                    Debug.LogError(e);
                 } finally {
                     building--;
                 }
                 flushAwake();
-            } else {
-                Debug.LogWarning("No builder registered for scene " + name);
             }
             SceneManager.raiseLoaded(new Scene(scene), mode);
         }
 
         /// <summary>Runs the coroutine until it yields something to wait on, or ends.</summary>
         internal static void step(Coroutine c) {
-            while (!c.done) {
-                IEnumerator top = c.stack.Peek();
-                bool more;
-                try {
-                    more = top.MoveNext();
-                } catch (Exception e) {
-                    Debug.LogException(e);
-                    c.done = true;
-                    return;
-                }
-                if (!more) {
-                    c.stack.Pop();
-                    c.done = c.stack.Count == 0;
-                    continue;
-                }
-                if (top.Current is IEnumerator nested) {
-                    c.stack.Push(nested);
-                    continue;
-                }
-                c.waitingOn = top.Current;
+            try {
+                c.done = !c.routine.MoveNext();
+            } catch (Exception e) {
+                Debug.LogError(e);
+                c.done = true;
+            }
+            if (!c.done) {
+                c.waitingOn = c.routine.Current;
                 c.yieldFrame = Time.frameCount;
-                c.resumeTime = top.Current is WaitForSeconds wait ? Time.time + wait.seconds : 0;
-                return;
+                c.resumeTime = c.routine.Current is WaitForSeconds wait ? Time.time + wait.seconds : 0;
             }
         }
 
@@ -215,8 +175,6 @@ namespace UnityEngine {
                     return Time.time >= c.resumeTime;
                 case AsyncOperation operation:
                     return operation.isDone;
-                case Coroutine other:
-                    return other.done;
                 default:
                     return Time.frameCount > c.yieldFrame;
             }
@@ -247,8 +205,8 @@ namespace UnityEngine {
             }
         }
 
-        /// <summary>One frame: Start of new scripts, FixedUpdate per fixed step, Update, coroutines,
-        /// LateUpdate; then destroys and scene loads take effect.</summary>
+        /// <summary>One frame: Start of new scripts, FixedUpdate per fixed step, Update, coroutines;
+        /// then destroys and scene loads take effect.</summary>
         internal static void frame(float length) {
             Input.beginFrame();
             Time.frameCount++;
@@ -275,7 +233,6 @@ namespace UnityEngine {
                 }
             }
             coroutines.RemoveAll(c => c.done);
-            updateAll("LateUpdate");
             endOfFrame();
             Input.endFrame();
         }

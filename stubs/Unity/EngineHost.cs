@@ -6,7 +6,9 @@
 //                                          makes belong to that scene; Awake runs after it
 //   registerPrefab(path, Action<GameObject> build)  fills each instance of Resources.Load(path)
 //                                          (e.g. "Prefabs/RatePanel"); Awake runs after it
-//   loadScene(name)                        loads a scene now, unloading the others
+//   loadScene(name)                        loads the first scene now, then gives the app focus as a
+//                                          phone does at launch (OnApplicationPause(false),
+//                                          OnApplicationFocus(true)): after Awake, before Start
 //   run()                                  the frame loop: a few frames, then commands from standard
 //                                          input until quit or end of input; returns exit code 0
 //   runFrames(count, length)               count frames of length seconds, without pacing (a frame
@@ -16,7 +18,6 @@
 //   fast                                   (env FRAME_LOOP_FAST=1) frames of 1/targetFrameRate s
 //                                          take no real time and run only for commands; else
 //                                          frames run on, paced at Application.targetFrameRate (60)
-//   print(line)                            writes a line of screen output (standard output)
 // Commands, one a line (output on standard output):
 //   look                   "screen <newest scene>", then for each active object of the newest
 //                          scene and DontDestroyOnLoad objects, in hierarchy order:
@@ -31,8 +32,9 @@
 //   click <label or name>  the active button with that label (the text on it or in its children),
 //                          else that object name, newest scene first: pressed for a frame
 //                          (Input.GetMouseButton(0)), then its onClick runs
-//   <Script>.<method> [args]  calls the method (public or not, static or on a live instance of the
-//                          type Script of the game, Assembly-CSharp); args are int, float, bool, string, enum names or
+//   <Script>.<method> [args]  a tap on a button the editor wires: calls the public instance method on
+//                          a live instance of the script Script of the game (Assembly-CSharp), else
+//                          an error; args are int, float, bool, string, enum names or
 //                          numbers, objects by name; the last string takes the rest of the line;
 //                          a returned value is printed as "result <value>"
 //   tap <object> <column>  pointer click at that character column of the object's text: sent to
@@ -40,7 +42,7 @@
 //                          with some), after a frame with the mouse button down on it; the object
 //                          may be a path of names ending in it (e.g. PanelText/Text)
 //   set <object> <value>   a drag of the object's Slider to the value, or a tap of its Toggle to
-//                          true/false (raises onValueChanged)
+//                          true/false
 //   key <KeyCode>          the key is down for one frame (e.g. key Escape)
 //   type <object> <text>   the keyboard: sets the text of the object's InputField, else its Text
 //   wait <seconds>         runs frames for that much game time
@@ -73,10 +75,6 @@ namespace UnityEngine {
 
         public static bool fast { get; set; } = Environment.GetEnvironmentVariable("FRAME_LOOP_FAST") == "1";
 
-        public static bool quitRequested {
-            get { return Engine.quitRequested; }
-        }
-
         public static void setup(string version, string identifier, string resourcesRoot, string dataPath) {
             Application.version = version;
             Application.identifier = identifier;
@@ -94,11 +92,23 @@ namespace UnityEngine {
             Engine.prefabBuilders[path] = build;
         }
 
+        /// <summary>The launch: the phone gives the app focus after the first scene's Awake, before its Start.</summary>
         public static void loadScene(string name) {
             Engine.loadScene(name, LoadSceneMode.Single);
+            focus(true);
         }
 
-        public static void print(string line) {
+        private static void focus(bool hasFocus) {
+            if (hasFocus) {
+                Engine.broadcast("OnApplicationPause", false);
+                Engine.broadcast("OnApplicationFocus", true);
+            } else {
+                Engine.broadcast("OnApplicationFocus", false);
+                Engine.broadcast("OnApplicationPause", true);
+            }
+        }
+
+        internal static void print(string line) {
             Console.Out.WriteLine(line);
             Console.Out.Flush();
         }
@@ -176,7 +186,7 @@ namespace UnityEngine {
                 }
             } catch (Exception e) {
                 if (!(e is CommandError)) {
-                    Debug.LogException(e);
+                    Debug.LogError(e);
                 }
                 print("error: " + e.Message);
             } finally {
@@ -230,14 +240,7 @@ namespace UnityEngine {
                     }
                     break;
                 case "focus":
-                    bool focus = bool.Parse(rest);
-                    if (focus) {
-                        Engine.broadcast("OnApplicationPause", false);
-                        Engine.broadcast("OnApplicationFocus", true);
-                    } else {
-                        Engine.broadcast("OnApplicationFocus", false);
-                        Engine.broadcast("OnApplicationPause", true);
-                    }
+                    focus(bool.Parse(rest));
                     break;
                 case "quit":
                     quit();
@@ -339,7 +342,7 @@ namespace UnityEngine {
             GameObject target = name.Contains('/') ? byPath(name) : GameObject.Find(name);
             Input.mousePosition = new Vector3(column, 0, 0);
             press(target);
-            var pointer = new PointerEventData { position = new Vector2(column, 0) };
+            var pointer = new PointerEventData();
             for (Transform t = target.transform; t != null; t = t.parent) {
                 List<IPointerClickHandler> handlers = t.gameObject.components.OfType<IPointerClickHandler>()
                     .Where(h => !(h is Behaviour b) || b.isActiveAndEnabled).ToList();
@@ -347,7 +350,7 @@ namespace UnityEngine {
                     try {
                         handler.OnPointerClick(pointer);
                     } catch (Exception e) {
-                        Debug.LogException(e);
+                        Debug.LogError(e);
                     }
                 }
                 if (handlers.Count > 0) {
@@ -376,15 +379,15 @@ namespace UnityEngine {
         private static void callMethod(string typeName, string methodName, string args) {
             List<Type> types = AppDomain.CurrentDomain.GetAssemblies().Where(a => a.GetName().Name == "Assembly-CSharp")
                 .SelectMany(a => a.GetTypes()).Where(t => t.Name == typeName).ToList();
-            Type type = types.FirstOrDefault(t => Engine.components.Any(t.IsInstanceOfType)) ?? types.FirstOrDefault();
+            Type type = types.FirstOrDefault(t => Engine.components.Any(t.IsInstanceOfType));
             if (type == null) {
-                throw new CommandError("no type " + typeName);
+                throw new CommandError("no live " + typeName);
             }
             string[] words = args.Length == 0 ? new string[0] : args.Split(' ', StringSplitOptions.RemoveEmptyEntries);
             var methods = new List<MethodInfo>();
             for (Type t = type; t != null; t = t.BaseType) {
-                methods.AddRange(t.GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance
-                    | BindingFlags.Static | BindingFlags.DeclaredOnly).Where(m => m.Name == methodName));
+                methods.AddRange(t.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly)
+                    .Where(m => m.Name == methodName));
             }
             MethodInfo method = methods.FirstOrDefault(m => m.GetParameters().Length == words.Length)
                 ?? methods.FirstOrDefault(m => m.GetParameters().Length > 0 && m.GetParameters().Length < words.Length
@@ -399,15 +402,8 @@ namespace UnityEngine {
                 words = args.Split(' ', parameters.Length, StringSplitOptions.RemoveEmptyEntries);
             }
             object[] values = parameters.Select((p, i) => i < words.Length ? convert(words[i], p.ParameterType) : p.DefaultValue).ToArray();
-            object target = null;
-            if (!method.IsStatic) {
-                target = Engine.components.Where(c => type.IsInstanceOfType(c) && !c.destroyed)
-                    .OrderBy(c => c.gameObject.activeInHierarchy ? 0 : 1).ThenBy(c => Engine.sceneRank(c.gameObject))
-                    .FirstOrDefault();
-                if (target == null) {
-                    throw new CommandError("no live " + typeName);
-                }
-            }
+            object target = Engine.components.Where(type.IsInstanceOfType)
+                .OrderBy(c => c.gameObject.activeInHierarchy ? 0 : 1).ThenBy(c => Engine.sceneRank(c.gameObject)).First();
             object result = method.Invoke(target, BindingFlags.DoNotWrapExceptions, null, values, null);
             if (method.ReturnType != typeof(void)) {
                 print("result " + result);

@@ -20,7 +20,7 @@ namespace UnityEngine.Networking {
             this.task = task;
         }
 
-        public override bool isDone {
+        internal override bool isDone {
             get { return task.IsCompleted; }
         }
     }

@@ -6,11 +6,11 @@ using System.Collections.Generic;
 
 namespace Area730.Notifications {
     public class Notification {
-        public int id;
-        public string title;
-        public string body;
+        internal int id;
+        internal string title;
+        internal string body;
         /// <summary>Milliseconds from scheduling to showing.</summary>
-        public long delay;
+        internal long delay;
     }
 
     public class NotificationBuilder {
@@ -53,8 +53,8 @@ namespace Area730.Notifications {
     }
 
     public static class AndroidNotifications {
-        /// <summary>The pending notifications, oldest first (what tests read).</summary>
-        public static readonly List<Notification> scheduled = new List<Notification>();
+        /// <summary>The pending notifications, oldest first.</summary>
+        private static readonly List<Notification> scheduled = new List<Notification>();
 
         public static void scheduleNotification(Notification notification) {
             scheduled.RemoveAll(n => n.id == notification.id);

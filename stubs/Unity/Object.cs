@@ -84,7 +84,7 @@ namespace UnityEngine {
             get { return selfActive; }
         }
 
-        public bool activeInHierarchy {
+        internal bool activeInHierarchy {
             get {
                 return selfActive && !isAsset
                     && (transform.parent is null || transform.parent.gameObject.activeInHierarchy);
@@ -97,8 +97,8 @@ namespace UnityEngine {
             }
             bool was = activeInHierarchy;
             selfActive = value;
-            if (was != activeInHierarchy) {
-                Engine.activationChanged(this, !was);
+            if (!was && activeInHierarchy) {
+                Engine.activated(this);
             }
         }
 
@@ -106,9 +106,8 @@ namespace UnityEngine {
             return (T)AddComponent(typeof(T));
         }
 
-        /// <summary>Adds the engine components named by RequireComponent first. Awake and OnEnable
-        /// run at once when the object is active (after the builder while a scene or prefab is
-        /// built).</summary>
+        /// <summary>Adds the engine components named by RequireComponent first. Awake runs at once
+        /// when the object is active (after the builder while a scene or prefab is built).</summary>
         public Component AddComponent(Type type) {
             foreach (RequireComponent required in type.GetCustomAttributes(typeof(RequireComponent), true)) {
                 GetComponent(required.type);
@@ -183,7 +182,7 @@ namespace UnityEngine {
             get { return parentTransform; }
         }
 
-        public Transform root {
+        internal Transform root {
             get { return parentTransform is null ? this : parentTransform.root; }
         }
 
@@ -194,8 +193,8 @@ namespace UnityEngine {
             parentTransform = newParent;
             newParent?.children.Add(this);
             gameObject.ownScene = scene;
-            if (was != gameObject.activeInHierarchy) {
-                Engine.activationChanged(gameObject, !was);
+            if (!was && gameObject.activeInHierarchy) {
+                Engine.activated(gameObject);
             }
         }
 
@@ -241,45 +240,30 @@ namespace UnityEngine {
     }
 
     public class Behaviour : Component {
-        private bool isEnabled = true;
+        public bool enabled { get; set; } = true;
 
-        public bool enabled {
-            get { return isEnabled; }
-            set {
-                if (isEnabled == value) {
-                    return;
-                }
-                isEnabled = value;
-                if (this is MonoBehaviour script && script.awoken && gameObject.activeInHierarchy) {
-                    Engine.call(script, value ? "OnEnable" : "OnDisable");
-                }
-            }
-        }
-
-        public bool isActiveAndEnabled {
-            get { return isEnabled && gameObject.activeInHierarchy; }
+        internal bool isActiveAndEnabled {
+            get { return enabled && gameObject.activeInHierarchy; }
         }
     }
 
-    /// <summary>A script. Its lifecycle methods (Awake, OnEnable, Start, FixedUpdate, Update,
-    /// LateUpdate, OnDisable, OnDestroy, OnApplicationFocus/Pause/Quit), public or not, are found
-    /// by name and called by the engine.</summary>
+    /// <summary>A script. Its lifecycle methods (Awake, Start, FixedUpdate, Update,
+    /// OnApplicationFocus/Pause/Quit), public or not, are found by name and called by the engine.</summary>
     public class MonoBehaviour : Behaviour {
         internal bool awoken, started;
 
         public Coroutine StartCoroutine(IEnumerator routine) {
-            Coroutine coroutine = new Coroutine { owner = this };
-            coroutine.stack.Push(routine);
+            Coroutine coroutine = new Coroutine { owner = this, routine = routine };
             Engine.coroutines.Add(coroutine);
             Engine.step(coroutine);
             return coroutine;
         }
     }
 
-    /// <summary>A running coroutine: a stack of nested enumerators and what the top one waits on.</summary>
+    /// <summary>A running coroutine: its enumerator and what it waits on.</summary>
     public sealed class Coroutine : YieldInstruction {
         internal MonoBehaviour owner;
-        internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
+        internal IEnumerator routine;
         internal object waitingOn;
         internal float resumeTime;
         internal int yieldFrame;
@@ -296,7 +280,7 @@ namespace UnityEngine {
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute {
-        public readonly Type type;
+        internal readonly Type type;
 
         public RequireComponent(Type type) {
             this.type = type;

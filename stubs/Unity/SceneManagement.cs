@@ -5,7 +5,6 @@ using UnityEngine.Events;
 namespace UnityEngine.SceneManagement {
     internal sealed class SceneRecord {
         internal string name;
-        internal bool loaded;
     }
 
     public struct Scene {
@@ -18,10 +17,6 @@ namespace UnityEngine.SceneManagement {
         public string name {
             get { return record?.name; }
         }
-
-        public bool isLoaded {
-            get { return record != null && record.loaded; }
-        }
     }
 
     public enum LoadSceneMode { Single, Additive }
@@ -33,8 +28,8 @@ namespace UnityEngine.SceneManagement {
             sceneLoaded?.Invoke(scene, mode);
         }
 
-        /// <summary>Loads at the end of the frame; Single unloads the loaded scenes first.</summary>
-        public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) {
+        /// <summary>Loads at the end of the frame, over the loaded scenes (the game loads additively).</summary>
+        public static void LoadScene(string sceneName, LoadSceneMode mode) {
             Engine.sceneLoads.Add((sceneName, mode));
         }
 

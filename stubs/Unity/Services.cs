@@ -9,10 +9,10 @@ using System.Text.Json;
 
 namespace UnityEngine {
     public static class Time {
-        public static float time { get; internal set; }
+        internal static float time { get; set; }
         public static float deltaTime { get; internal set; }
-        public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static int frameCount { get; internal set; }
+        public static float fixedDeltaTime { get; } = 0.02f;
+        internal static int frameCount { get; set; }
     }
 
     /// <summary>Writes to standard error.</summary>
@@ -21,20 +21,12 @@ namespace UnityEngine {
             Console.Error.WriteLine(message);
         }
 
-        public static void LogWarning(object message) {
-            Console.Error.WriteLine("Warning: " + message);
-        }
-
         public static void LogError(object message) {
             Console.Error.WriteLine("Error: " + message);
         }
-
-        public static void LogException(Exception exception) {
-            Console.Error.WriteLine("Exception: " + exception);
-        }
     }
 
-    public enum RuntimePlatform { OSXPlayer, WindowsPlayer, IPhonePlayer, Android, LinuxPlayer }
+    public enum RuntimePlatform { OSXPlayer, IPhonePlayer, Android }
 
     /// <summary>version, identifier and persistentDataPath are the start's settings (EngineHost.setup).</summary>
     public static class Application {
@@ -91,9 +83,9 @@ namespace UnityEngine {
         }
     }
 
-    public enum KeyCode { None, Escape }
+    public enum KeyCode { Escape }
 
-    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
+    public enum FontStyle { Normal, Bold }
 
     /// <summary>Keys, mouse button and position as the frame loop's commands set them; a key or a
     /// press lasts one frame.</summary>
@@ -112,10 +104,6 @@ namespace UnityEngine {
         }
 
         public static bool GetKey(KeyCode key) {
-            return keys.Contains(key);
-        }
-
-        public static bool GetKeyDown(KeyCode key) {
             return keys.Contains(key);
         }
 

@@ -9,8 +9,8 @@ using UnityEngine.UI;
 namespace TMPro {
     public struct TMP_LinkInfo {
         internal string id;
-        public int linkTextfirstCharacterIndex;
-        public int linkTextLength;
+        internal int linkTextfirstCharacterIndex;
+        internal int linkTextLength;
 
         public string GetLinkID() {
             return id;
@@ -24,7 +24,7 @@ namespace TMPro {
 
     public class TMP_Text : MaskableGraphic {
         /// <summary>Visible characters on one page.</summary>
-        public const int PAGE_LENGTH = 500;
+        private const int PAGE_LENGTH = 500;
         private static readonly Regex tag = new Regex("<[^<>]*>");
         private static readonly Regex link = new Regex("^<link=\"?([^\">]*)\"?>$");
         private TMP_TextInfo info;
@@ -33,11 +33,6 @@ namespace TMPro {
         public string text { get; set; } = "";
         public float fontSize { get; set; } = 36;
         public int pageToDisplay { get; set; } = 1;
-
-        /// <summary>The text as shown: tags left out.</summary>
-        public string visibleText {
-            get { return tag.Replace(text ?? "", ""); }
-        }
 
         /// <summary>Kept up to date with the text, as the render would.</summary>
         public TMP_TextInfo textInfo {

@@ -28,7 +28,7 @@ namespace UnityEngine.Events {
                 try {
                     call(listener);
                 } catch (Exception e) {
-                    Debug.LogException(e);
+                    Debug.LogError(e);
                 }
             }
         }
@@ -41,7 +41,7 @@ namespace UnityEngine.Events {
     }
 
     public class UnityEvent<T0> : UnityEventBase<UnityAction<T0>> {
-        public void Invoke(T0 arg0) {
+        internal void Invoke(T0 arg0) {
             invokeAll(l => l(arg0));
         }
     }
@@ -58,7 +58,6 @@ namespace UnityEngine.EventSystems {
     }
 
     public class PointerEventData {
-        public Vector2 position { get; set; }
     }
 
     public interface IPointerClickHandler {
@@ -118,37 +117,12 @@ namespace UnityEngine.UI {
         }
     }
 
-    /// <summary>Setting value or isOn raises onValueChanged when it changes, as a drag or tap would.</summary>
     public class Slider : Selectable {
-        private float current;
-
-        public UnityEvent<float> onValueChanged { get; } = new UnityEvent<float>();
-
-        public float value {
-            get { return current; }
-            set {
-                if (current != value) {
-                    current = value;
-                    onValueChanged.Invoke(value);
-                }
-            }
-        }
+        public float value { get; set; }
     }
 
     public class Toggle : Selectable {
-        private bool on;
-
-        public UnityEvent<bool> onValueChanged { get; } = new UnityEvent<bool>();
-
-        public bool isOn {
-            get { return on; }
-            set {
-                if (on != value) {
-                    on = value;
-                    onValueChanged.Invoke(value);
-                }
-            }
-        }
+        public bool isOn { get; set; }
     }
 
     /// <summary>Setting text raises onValueChanged when it changes, as typing would.</summary>

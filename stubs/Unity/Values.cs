@@ -20,13 +20,6 @@ namespace UnityEngine {
             return new Color(v.x, v.y, v.z, v.w);
         }
 
-        public static implicit operator Vector4(Color c) {
-            return new Vector4(c.r, c.g, c.b, c.a);
-        }
-
-        public override string ToString() {
-            return $"RGBA({r:F3}, {g:F3}, {b:F3}, {a:F3})";
-        }
     }
 
     public struct Vector2 {
@@ -44,13 +37,6 @@ namespace UnityEngine {
             return new Vector2(v.x, v.y);
         }
 
-        public static implicit operator Vector3(Vector2 v) {
-            return new Vector3(v.x, v.y, 0);
-        }
-
-        public override string ToString() {
-            return $"({x:F1}, {y:F1})";
-        }
     }
 
     public struct Vector3 {
@@ -64,10 +50,6 @@ namespace UnityEngine {
 
         public static Vector3 zero => new Vector3(0, 0, 0);
         public static Vector3 one => new Vector3(1, 1, 1);
-
-        public override string ToString() {
-            return $"({x:F1}, {y:F1}, {z:F1})";
-        }
     }
 
     public struct Vector4 {
