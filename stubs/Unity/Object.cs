@@ -231,7 +231,7 @@ namespace UnityEngine {
 
         /// <summary>No layout here: the rect is sizeDelta around the centre.</summary>
         public Rect rect {
-            get { return new Rect(-sizeDelta.x / 2, -sizeDelta.y / 2, sizeDelta.x, sizeDelta.y); }
+            get { return new Rect(sizeDelta.x, sizeDelta.y); }
         }
 
         public void SetSizeWithCurrentAnchors(Axis axis, float size) {
@@ -261,7 +261,7 @@ namespace UnityEngine {
     }
 
     /// <summary>A running coroutine: its enumerator and what it waits on.</summary>
-    public sealed class Coroutine : YieldInstruction {
+    public sealed class Coroutine {
         internal MonoBehaviour owner;
         internal IEnumerator routine;
         internal object waitingOn;
@@ -270,7 +270,7 @@ namespace UnityEngine {
         internal bool done;
     }
 
-    public sealed class WaitForSeconds : YieldInstruction {
+    public sealed class WaitForSeconds {
         internal readonly float seconds;
 
         public WaitForSeconds(float seconds) {

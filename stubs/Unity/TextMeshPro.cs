@@ -22,7 +22,7 @@ namespace TMPro {
         public TMP_LinkInfo[] linkInfo;
     }
 
-    public class TMP_Text : MaskableGraphic {
+    public class TMP_Text : Graphic {
         /// <summary>Visible characters on one page.</summary>
         private const int PAGE_LENGTH = 500;
         private static readonly Regex tag = new Regex("<[^<>]*>");

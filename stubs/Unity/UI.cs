@@ -73,17 +73,14 @@ namespace UnityEngine.UI {
         public Color color { get; set; } = Color.white;
     }
 
-    public class MaskableGraphic : Graphic {
-    }
-
-    public class Text : MaskableGraphic {
+    public class Text : Graphic {
         public string text { get; set; } = "";
         public Font font { get; set; }
         public FontStyle fontStyle { get; set; }
         public int resizeTextMaxSize { get; set; } = 40;
     }
 
-    public class Image : MaskableGraphic {
+    public class Image : Graphic {
         private float fill = 1f;
         /// <summary>Set once the code fills it (a progress bar): the screen shows it then.</summary>
         internal bool filled;

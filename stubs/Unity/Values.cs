@@ -64,17 +64,13 @@ namespace UnityEngine {
     }
 
     public struct Quaternion {
-        public float x, y, z, w;
-
-        public static Quaternion identity => new Quaternion { w = 1 };
+        public static Quaternion identity => default;
     }
 
     public struct Rect {
-        public float x, y, width, height;
+        public float width, height;
 
-        public Rect(float x, float y, float width, float height) {
-            this.x = x;
-            this.y = y;
+        public Rect(float width, float height) {
             this.width = width;
             this.height = height;
         }
