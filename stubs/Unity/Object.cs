@@ -229,7 +229,7 @@ namespace UnityEngine {
         public Vector2 offsetMin { get; set; }
         public Vector2 offsetMax { get; set; }
 
-        /// <summary>No layout here: the rect is sizeDelta around the centre.</summary>
+        /// <summary>No layout here: the rect is as large as sizeDelta.</summary>
         public Rect rect {
             get { return new Rect(sizeDelta.x, sizeDelta.y); }
         }
