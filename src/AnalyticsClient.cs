@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Reflection;
 using System.Security.Principal;
+using System.Web;
 using Assets.Resources.Scripts;
 using Assets.Resources.Scripts.SaveLoad;
 using Assets.Resources.Scripts.Utils;
@@ -84,8 +85,11 @@ public class AnalyticsClient : MonoBehaviour
 
         string url = REGISTER_URL + uuid + "?app_version=" + appVersion;
         SimpleLogger.Log(LogType.EVENTS, "Register uuid: " + uuid);
-        UnityWebRequest www = UnityWebRequest.Get(url);
+        using UnityWebRequest www = UnityWebRequest.Get(url);
         yield return www.Send();
+        // Cleared after both success and failure, before a failed save can stop the coroutine, so
+        // the next focus loss, pause or quit can try again.
+        tryingRegister = false;
 
         if (www.isNetworkError || www.responseCode != ServerSettings.HTTP_OK)
         {
@@ -111,10 +115,6 @@ public class AnalyticsClient : MonoBehaviour
             // The events are uploaded only after registration has succeeded.
             registerCallback();
         }
-
-        // Cleared after both success and failure, so the next focus loss, pause or quit can try
-        // again.
-        tryingRegister = false;
     }
 
     public static void sendEvent(EventEnum passedEventEnum, IDictionary<string, string> parameters)
@@ -177,8 +177,8 @@ public class AnalyticsClient : MonoBehaviour
 
     private static string convertEventsToJson(List<Event> events)
     {
-        // JSON is built by hand: keys and values are not escaped, so a quote or backslash in a
-        // parameter produces invalid JSON. Empty input gives { "events":[]}.
+        // JSON is built by hand, with keys and values escaped as JSON strings. Empty input gives
+        // { "events":[]}.
         string eventListJson = "{ \"events\":[";
         for (int i = 0; i < events.Count; i++)
         {
@@ -204,7 +204,8 @@ public class AnalyticsClient : MonoBehaviour
         string jsonString = "{";
         for (int i = 0; i < list.Count; i++)
         {
-            jsonString += "\"" + list[i].Key + "\":\"" + list[i].Value + "\"";
+            jsonString += "\"" + HttpUtility.JavaScriptStringEncode(list[i].Key) + "\":\"" +
+                          HttpUtility.JavaScriptStringEncode(list[i].Value) + "\"";
             // Comparing with dictionary.Count is the same as comparing with list.Count, since the
             // list holds every pair; no comma follows the last pair.
             if (i + 1 != dictionary.Count)
@@ -220,7 +221,9 @@ public class AnalyticsClient : MonoBehaviour
     private IEnumerator sendMultipleEvents()
     {
         // The queue is copied and then cleared so that events added while the request is in flight
-        // are not lost or sent twice; failed events are added back afterwards.
+        // are not lost or sent twice; failed events are added back afterwards. It is saved first,
+        // so a quit during the request keeps them on disk (the server knows a resent event_guid).
+        save();
         List<Event> events = new List<Event>(data.unsendedEventList);
         data.unsendedEventList.Clear();
 
@@ -228,7 +231,7 @@ public class AnalyticsClient : MonoBehaviour
         {
             string url = EVENT_URL + SystemInfo.deviceUniqueIdentifier + "/batch";
             string jsonString = convertEventsToJson(events);
-            UnityWebRequest www = UnityWebRequest.Post(url, jsonString);
+            using UnityWebRequest www = UnityWebRequest.Post(url, jsonString);
             yield return www.Send();
 
             if (!www.isNetworkError)
@@ -343,9 +346,10 @@ public class AnalyticsClient : MonoBehaviour
             {
                 SimpleLogger.Error("Error during load serialized file: " + Application.persistentDataPath + "/" +
                                    FILE_NAME + "; Exception: " + e);
-                // A corrupt or unreadable file is rethrown rather than replaced, so Start stops
-                // and loaded stays false.
-                throw;
+                // A corrupt or unreadable file gives empty lists, which the next save writes over it.
+                result = new AnalyticData();
+                result.unsendedEventList = new List<Event>();
+                result.queuedEvents = new List<Event>();
             }
         }
         else

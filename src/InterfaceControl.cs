@@ -251,10 +251,9 @@ public class InterfaceControl : MonoBehaviour
             ErrorUtil.isNotNull(musicControl, "Music control not found!");
             float musicVolume = SaveLoader.getPlayerPrefFloat(PrefsEnum.MUSIC_VOLUME);
             float soundsVolume = SaveLoader.getPlayerPrefFloat(PrefsEnum.SOUNDS_VOLUME);
-            // -1 means nothing has been saved yet. The sound slider shows 0.1 by default, while
-            // the sound volume applied below defaults to 0.5.
+            // -1 means nothing has been saved yet; both sliders then show the 0.5 applied below.
             GameObject.Find("SliderMusicVolume").GetComponent<Slider>().value = musicVolume == -1 ? 0.5f : musicVolume;
-            GameObject.Find("SliderSoundsVolume").GetComponent<Slider>().value = soundsVolume == -1 ? 0.1f : soundsVolume;
+            GameObject.Find("SliderSoundsVolume").GetComponent<Slider>().value = soundsVolume == -1 ? 0.5f : soundsVolume;
             musicControl.setMusicVolume(musicVolume == -1 ? 0.5f : musicVolume);
             musicControl.setSoundVolume(soundsVolume == -1 ? 0.5f : soundsVolume);
         }
@@ -266,9 +265,8 @@ public class InterfaceControl : MonoBehaviour
     
     void Update()
     {
-        // GetKey is true on every frame the key is held, so these branches can run on several
-        // frames in a row.
-        if (Input.GetKey(KeyCode.Escape))
+        // GetKeyDown is true only on the frame the key goes down, so a held key acts once.
+        if (Input.GetKeyDown(KeyCode.Escape))
         {
             // During a quest, leaving it asks for confirmation and resets the isPassed and
             // isError params first.

@@ -268,9 +268,14 @@ public class QuestTests {
     [Fact]
     public void theTestingHelpersStartTheirQuest() {
         string data = saved(ink: 5, money: 0, passed: 0);
-        string[] screens = play(data, "look\nclick Сделать факел\nlook\n", GameRun.NO_SERVER, ("TEST_QUEST", "Ночные страхи"));
+        string[] screens = play(data, "look\nclick Сделать факел\nlook\n" + clicks("Идти по следам", "Поднять руки", "Отдать факел охраннику")
+            + "look\n", GameRun.NO_SERVER, ("TEST_QUEST", "Ночные страхи"));
         Assert.Contains("text Description Text: \tНочь застает отряд в джунглях.", screens[0]);
         Assert.Contains("text MessageText: Вы получили Факел ", screens[1]);
+        Assert.Contains("text Text: Факел ", screens[1]);
+        // The last item given away leaves the items panel empty.
+        Assert.Contains("text MessageText: Вы потеряли Факел ", screens[2]);
+        Assert.DoesNotContain("text Text: Факел ", screens[2]);
         screens = play(saved(ink: 5, money: 0, passed: 0), "look\nwait 1.5\nlook\n", GameRun.NO_SERVER,
             ("TEST_RANDOM_QUEST", "1"));
         Assert.StartsWith("ScenarioScene", screens[0]);

@@ -8,11 +8,12 @@ using Xunit;
 public class RulesTests {
     private static bool check(string condition) {
         var steps = new List<int> { 1, 3 };
-        var have = new List<ChangedItemObj> { new ChangedItemObj("меч", 1), new ChangedItemObj("монета", 3) };
+        var have = new List<ChangedItemObj> { new ChangedItemObj("меч", 1), new ChangedItemObj("монета", 3), new ChangedItemObj("стрела", 0) };
         var descriptions = new List<ItemObj> {
             new ItemObj("Меч", "меч", 1, 1, "true", "false", "false"),
             new ItemObj("Монета", "монета", 0, 2, "false", "false", "false"),
             new ItemObj("Щит", "щит", 1, 3, "true", "false", "false"),
+            new ItemObj("Стрела", "стрела", 0, 4, "false", "false", "false"),
         };
         return ConditionChecker.checkCondition(condition, steps, have, descriptions);
     }
@@ -28,6 +29,8 @@ public class RulesTests {
     [InlineData("I2:3", true)]
     [InlineData("!I2:4", true)]
     [InlineData("!I2", false)]
+    [InlineData("I4", false)]
+    [InlineData("!I4", true)]
     [InlineData("S1 и S2", false)]
     [InlineData("S1 или S2", true)]
     [InlineData("S1 и\n(S2 или I3)", false)]

@@ -51,7 +51,8 @@ public class ServerTests {
     [Fact]
     public void analyticsQueuesSavesRegistersOnceAndUploads() {
         string data = GameRun.newDataFolder();
-        // The server is down: the events stay queued and are saved for the next try.
+        // The server is down: the events stay queued and are saved for the next try, over a corrupt file.
+        File.WriteAllText(Path.Combine(data, "SUSPENDED_EVENTS.dat"), "corrupt");
         GameRun.play(data, SKIP + SEND + "quit");
         Assert.False(registered(data));
         Assert.Equal(new[] { "player_info_set", "SESSION" }, SavedGame.unsentEvents(data).Select(e => e.eventName));
@@ -137,7 +138,8 @@ public class ServerTests {
 
     [Fact]
     public void internetCheckerAnswersFromTheServer() {
-        const string CHECK = SKIP + RATING + "look\nwait 7\nlook\nquit";
+        // A page typed before any answer (the first change is the skipped one) is asked for as typed.
+        const string CHECK = SKIP + RATING + "look\ntype InputFieldPage 2\ntype InputFieldPage 3\nwait 8\nlook\nquit";
         string url, screen;
         using (var server = new ServerRun()) {
             url = server.url;
@@ -150,14 +152,17 @@ public class ServerTests {
         Assert.Contains("image LoadingSymbol: loading", shown[0]);
         Assert.DoesNotContain("LoadingSymbol", shown[1]);
         Assert.Contains("text Text: Плохое соединение", shown[1]);
+        Assert.Contains("input InputFieldPage: 3", shown[1]);
     }
 
     [Fact]
     public void serverKeepsItsPlayersOverARestart() {
+        // A player of an earlier version whose nick ends in a backslash.
         string store = Path.Combine(GameRun.newDataFolder(), "game-server.json"), data = GameRun.newDataFolder();
+        File.WriteAllText(Path.Combine(data, "PlayerPrefs.json"), """{"NICK":"sAnn\\","PICTURE":"s61","LAST_PLAYED_APP_VERSION":"s2.1.7","START_QUEST_PASSED":"sTrue"}""");
         using (var server = new ServerRun(store)) {
             seed(server, "phone1", "Игрок1", 40);
-            GameRun.play(data, SKIP + SEND + "quit", server.url);
+            GameRun.play(data, SEND + "quit", server.url);
             Assert.Contains(lines(server, l => l.Any(x => x.Contains("/batch"))), l => l.Contains("/batch 200"));
         }
         // Restarted on the same file: the device's batch is taken and both players are ranked.
@@ -165,7 +170,8 @@ public class ServerTests {
             string screen = GameRun.play(data, SEND + RATING + "look\nquit", server.url);
             Assert.Contains(lines(server, l => l.Any(x => x.Contains("/batch"))), l => l.Contains("/batch 200 SESSION"));
             Assert.Contains("text Position: 1\ntext Score: 40\nimage Image: 30\ntext Name: Игрок1", screen);
-            Assert.Contains("text Position: 2\ntext Score: 0\nimage Image: 61\ntext Name: " + PlayerNickSaver.DEFAUL_PLAYER_NICK, screen);
+            Assert.Contains("text Position: 2\ntext Score: 0\nimage Image: 61\ntext Name: Ann\\", screen);
+            Assert.Contains("\"name\":\"Ann\\\\\"", http.GetStringAsync(server.url + "/api/v1/score/phone1?count=10&page=1").Result);
         }
     }
 }

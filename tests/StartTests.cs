@@ -167,7 +167,7 @@ public class StartTests {
     public void questListUnlocksInOrderAndBackClosesLayerByLayer() {
         string[] screens = GameRun.looks(GameRun.play(withSave(dataFolder(), 5, 20, 1), "InterfaceControl.scenarioClick\nlook\n"
             + "click Остывший след\nlook\nclick Ночные страхи\nlook\nclick Отмена\nclick 180\nlook\nclick Ok\nclick ShowItems\nlook\n"
-            + "AnimStarter.showScenarioInfo CanvasInfo\nAnimStarter.settingsClick PanelSettings\nlook\nkey Escape\nlook\n"
+            + "AnimStarter.showScenarioInfo CanvasInfo\nAnimStarter.settingsClick PanelSettings\nlook\nkey Escape 10\nlook\n"
             + "InterfaceControl.buttonBackClick\nlook\nInterfaceControl.buttonBackClick\nlook\nkey Escape\nlook\nquit"));
         Assert.Contains("text TextScore: 180", screens[0]);
         Assert.Contains("text MessageText: История заблокирована.", screens[1]);
@@ -177,6 +177,7 @@ public class StartTests {
         Assert.Contains("text MessageText: Чтобы вернуть предметы из истории - ее нужно пройти", screens[4]);
         Assert.Contains("animator PanelSettings: isOpen", screens[5]);
         Assert.Contains("animator CanvasInfo: show", screens[5]);
+        // Held a moment, the back key still closes one layer.
         Assert.DoesNotContain("PanelSettings", screens[6]);
         Assert.Contains("animator CanvasInfo: show", screens[6]);
         Assert.DoesNotContain("CanvasInfo", screens[7]);

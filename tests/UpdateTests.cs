@@ -72,6 +72,14 @@ public class UpdateTests {
         // A player who bought essence keeps it.
         string paying = dataFolder("2.1.7", 5, 5000, "\"PURCHASING_PLAYER\":\"sTrue\",", "ПЛАНЕТА АНУНАК");
         Assert.Contains("text MoneyText: 5000 x", GameRun.play(paying, "look\nquit"));
+
+        // A damaged save with no backup: the launch warns and starts from the first-start data, the bought bottle kept.
+        string damaged = dataFolder("2.1.7", 3, 5000, "\"BOTTLE_SIZE\":\"i20\",\"TIME_RELOAD\":\"i1800\",", "ПЛАНЕТА АНУНАК");
+        File.WriteAllText(Path.Combine(damaged, SaveLoader.FILE_NAME), "damaged");
+        screen = GameRun.play(damaged, "look\nquit");
+        Assert.Contains("text Text: Возникла ошибка при загрузке данных игры", screen);
+        Assert.Contains("text IncText: 5/20", screen);
+        Assert.Contains("text MoneyText: 20 x", screen);
     }
 
     [Fact]

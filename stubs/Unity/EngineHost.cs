@@ -43,7 +43,8 @@
 //                          may be a path of names ending in it (e.g. PanelText/Text)
 //   set <object> <value>   a drag of the object's Slider to the value, or a tap of its Toggle to
 //                          true/false
-//   key <KeyCode>          the key is down for one frame (e.g. key Escape)
+//   key <KeyCode> [frames] the key goes down and is held for that many frames, else one
+//                          (e.g. key Escape, or key Escape 10: held a moment)
 //   type <object> <text>   the keyboard: sets the text of the object's InputField, else its Text
 //   wait <seconds>         runs frames for that much game time
 //   focus false|true       OnApplicationFocus / OnApplicationPause to every live script
@@ -231,7 +232,13 @@ namespace UnityEngine {
                     }
                     break;
                 case "key":
-                    Input.nextKeys.Add(Enum.Parse<KeyCode>(rest, true));
+                    string[] held = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                    int frames = held.Length > 1 ? int.Parse(held[1]) : 1;
+                    Input.nextKeys[Enum.Parse<KeyCode>(held[0], true)] = frames;
+                    // Held through these frames; the frames that follow every command give the last one.
+                    for (int i = 1; i < frames; i++) {
+                        frame();
+                    }
                     break;
                 case "wait":
                     float end = Time.time + float.Parse(rest, CultureInfo.InvariantCulture);

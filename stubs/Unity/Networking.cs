@@ -25,7 +25,7 @@ namespace UnityEngine.Networking {
         }
     }
 
-    public class UnityWebRequest {
+    public class UnityWebRequest : IDisposable {
         private static readonly HttpClient client = new HttpClient();
         private static readonly ConcurrentDictionary<Task, bool> inFlight = new ConcurrentDictionary<Task, bool>();
         private readonly HttpRequestMessage request;
@@ -61,6 +61,11 @@ namespace UnityEngine.Networking {
             inFlight[task] = true;
             task.ContinueWith(t => inFlight.TryRemove(t, out _));
             return new UnityWebRequestAsyncOperation(task);
+        }
+
+        /// <summary>Releases the request once its answer has been read.</summary>
+        public void Dispose() {
+            request.Dispose();
         }
 
         private async Task run() {

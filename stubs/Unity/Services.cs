@@ -87,14 +87,16 @@ namespace UnityEngine {
 
     public enum FontStyle { Normal, Bold }
 
-    /// <summary>Keys, mouse button and position as the frame loop's commands set them; a key or a
-    /// press lasts one frame.</summary>
+    /// <summary>Keys, mouse button and position as the frame loop's commands set them; a press
+    /// lasts one frame, a key the frames the command holds it down.</summary>
     public static class Input {
-        internal static readonly HashSet<KeyCode> nextKeys = new HashSet<KeyCode>();
+        /// <summary>The keys held down from the next frame on, each with the frames left to hold it.</summary>
+        internal static readonly Dictionary<KeyCode, int> nextKeys = new Dictionary<KeyCode, int>();
         internal static bool nextMouse;
         /// <summary>The object the last press was on.</summary>
         internal static GameObject pointerTarget;
         private static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>();
+        private static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
         private static bool mouse;
 
         public static Vector3 mousePosition { get; internal set; }
@@ -103,8 +105,9 @@ namespace UnityEngine {
             get { return keys.Count > 0 || mouse; }
         }
 
-        public static bool GetKey(KeyCode key) {
-            return keys.Contains(key);
+        /// <summary>True only in the frame the key went down, not in the frames it is held.</summary>
+        public static bool GetKeyDown(KeyCode key) {
+            return keysDown.Contains(key);
         }
 
         public static bool GetMouseButton(int button) {
@@ -112,14 +115,21 @@ namespace UnityEngine {
         }
 
         internal static void beginFrame() {
-            keys.UnionWith(nextKeys);
-            nextKeys.Clear();
+            foreach (KeyCode key in nextKeys.Keys.ToList()) {
+                if (keys.Add(key)) {
+                    keysDown.Add(key);
+                }
+                if (--nextKeys[key] <= 0) {
+                    nextKeys.Remove(key);
+                }
+            }
             mouse = nextMouse;
             nextMouse = false;
         }
 
         internal static void endFrame() {
-            keys.Clear();
+            keys.RemoveWhere(key => !nextKeys.ContainsKey(key));
+            keysDown.Clear();
             mouse = false;
         }
     }

@@ -58,11 +58,10 @@ namespace Resources.Scripts.QuestSettings
             {
                 var textComponent = mainText.GetComponent<TextMeshProUGUI>();
                 var currentFontSize = textComponent.fontSize;
-                // The check uses the size before the step, so an odd starting size can overshoot.
-                // Example: 59 passes the check and becomes 61.
+                // The step stops at the maximum, so an odd size such as 59 becomes 60, not 61.
                 if(currentFontSize < MAX_TEXT_SIZE)
                 {
-                    currentFontSize += TEXT_CHANGE_VELOCITY;
+                    currentFontSize = Math.Min(currentFontSize + TEXT_CHANGE_VELOCITY, MAX_TEXT_SIZE);
                     textComponent.fontSize = currentFontSize;
                     // The size is stored as a rounded whole number, since the pref holds an int.
                     SaveLoader.savePlayerPref(PrefsEnum.TEXT_SIZE.ToString(), Convert.ToInt32(currentFontSize));
@@ -80,11 +79,10 @@ namespace Resources.Scripts.QuestSettings
             {
                 var textComponent = mainText.GetComponent<TextMeshProUGUI>();
                 var currentFontSize = textComponent.fontSize;
-                // The same applies here. Example: 31 passes the check and becomes 29; on the next
-                // load it is below the minimum and is reset to 45.
+                // The step stops at the minimum, so 31 becomes 30, which the next load keeps.
                 if (currentFontSize > MIN_TEXT_SIZE)
                 {
-                    currentFontSize -= TEXT_CHANGE_VELOCITY;
+                    currentFontSize = Math.Max(currentFontSize - TEXT_CHANGE_VELOCITY, MIN_TEXT_SIZE);
                     textComponent.fontSize = currentFontSize;
                     SaveLoader.savePlayerPref(PrefsEnum.TEXT_SIZE.ToString(), Convert.ToInt32(currentFontSize));
                 }

@@ -87,7 +87,7 @@ namespace Resources.Scripts.StartQuest
 					{
 						textObj.text = nextText;
 						hiding = false;
-						timeCounter = HIDE_TIME_MS;
+						timeCounter = 0;
 					}
 					else
 					{

@@ -211,8 +211,8 @@ namespace Assets.Resources.Scripts.Controls
                 // that is harmless because hide is idempotent.
                 setYesButton("Ok", delegate
                 {
-                    if (yesPressed != null) yesPressed();
                     hide();
+                    if (yesPressed != null) yesPressed();
                 }, DialogBoxImageEnum.EMPTY);
                 // Single-button message box, so only the "Ok" button is shown.
                 setNoButtonActive(false);

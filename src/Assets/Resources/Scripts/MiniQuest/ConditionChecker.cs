@@ -124,11 +124,11 @@ namespace Assets.Resources.Scripts.MiniQuest
                         }
                         else
                         {
-                            // With no ":" the amount is 0, so "I5" is true for any non-singular
-                            // item entry, even one with count 0.
+                            // With no ":" the amount is 0 and "I5" needs at least one, so it is
+                            // the opposite of "!I5" for an entry with count 0.
                             var amount = getAmountOfItemFromPredicat(predicate);
                             result = replaceFirstOccurrence(result, predicate,
-                                itemStatus.number >= amount ? "1" : "0");
+                                itemStatus.number >= Math.Max(amount, 1) ? "1" : "0");
                         }
                     }
                 }

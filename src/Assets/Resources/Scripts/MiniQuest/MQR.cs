@@ -345,7 +345,7 @@ namespace Assets.Resources.Scripts.MiniQuest
                     // Listener order matters: the chosen answer is appended to the text first,
                     // then the box is closed, then the answer action runs, which may load the next
                     // step and move that text into history.
-                    new_button.GetComponent<Button>().onClick.AddListener(() => addAnswerTextToHistory(answer.text));
+                    new_button.GetComponent<Button>().onClick.AddListener(() => addAnswerTextToHistory(replaceNickOccurrences(answer.text)));
                     new_button.GetComponent<Button>().onClick.AddListener(MessageControl.hideMessageBox);
                     new_button.GetComponent<Button>().onClick.AddListener(() =>
                         answerStepForLoop.action(currentItems));
@@ -577,8 +577,8 @@ namespace Assets.Resources.Scripts.MiniQuest
 
         private void updateItemsList()
         {
-            // With no items the panel is left unchanged, so items removed earlier stay on screen.
-            if (currentItems.Count == 0)
+            // With no items held and none shown there is nothing to redraw.
+            if (currentItems.Count == 0 && !panelItems.transform.Cast<Transform>().Any())
             {
                 return;
             }

@@ -278,7 +278,7 @@ namespace Assets.Resources.Scripts.SaveLoad
             string filePath = Application.persistentDataPath + Path.DirectorySeparatorChar + FILE_NAME;
             string backupFilePath = Application.persistentDataPath + Path.DirectorySeparatorChar + BACKUP_FILE_NAME;
             ScenarioObjFrom213[] newContent = new ScenarioObjFrom213[0];
-            if ((File.Exists(filePath) && !resetScenarios) || File.Exists(backupFilePath))
+            if ((File.Exists(filePath) || File.Exists(backupFilePath)) && !resetScenarios)
             {
                 try
                 {
@@ -295,7 +295,17 @@ namespace Assets.Resources.Scripts.SaveLoad
                 }
                 catch (Exception ex) {
                     // Если не получилось загрузить, пробуем загрузиться с резервной копии (актуально для обновлений)
-                    gameData = adaptiveLoad(backupFilePath);
+                    try
+                    {
+                        gameData = adaptiveLoad(backupFilePath);
+                    }
+                    catch (Exception backupEx)
+                    {
+                        // Нет годной резервной копии: начинаем с данных первого запуска, настройки игрока остаются
+                        SimpleLogger.CriticalError(backupEx);
+                        gameData = loadFirstStart();
+                        gameData.quit_time = DateTime.Now.ToString();
+                    }
                     MessageControl.showMessageBox("Ошибка", "Возникла ошибка при загрузке данных игры. Некоторые изменения могут быть утеряны. Приносим свои изменения. Мы работаем над этим!");
                     SimpleLogger.CriticalError(ex);
                 }
@@ -562,8 +572,8 @@ namespace Assets.Resources.Scripts.SaveLoad
                 return;
             }
 
-            // Объект с данными, которые мы будем сохранять
-            FileStream file = File.Create(Application.persistentDataPath + Path.DirectorySeparatorChar + FILE_NAME);
+            // Объект с данными, которые мы будем сохранять, пишется сначала в память: файл перезаписывается, только когда данные собраны
+            MemoryStream file = new MemoryStream();
             try
             {
                 int timer = (int)Mathf.Ceil(Timer.getSecondsLeft());
@@ -598,11 +608,13 @@ namespace Assets.Resources.Scripts.SaveLoad
                 // Формат файла
                 BinaryFormatter bf = new BinaryFormatter();
                 bf.Serialize(file, gameData);
+                File.WriteAllBytes(Application.persistentDataPath + Path.DirectorySeparatorChar + FILE_NAME, file.ToArray());
             }
             catch(Exception e)
             {
                 SimpleLogger.Error(e.Message);
-                // В случае проблемы, сбрасываем файл и записываем его выбора предыдущего сохранения.
+                // В случае проблемы файл не перезаписан: загружаемся с последнего успешного сохранения, его деньги заменяют текущие.
+                GameControl.releaseMoney();
                 load();
                 MessageControl.showMessageBox("Ошибка", "Произошла ошибка при сохранении данных игры. Игра будет загружена с последнего успешного сохранения, приносим свои извинения. Мы работаем над этим!");
             }

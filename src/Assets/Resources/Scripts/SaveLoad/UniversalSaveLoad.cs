@@ -22,8 +22,14 @@ namespace Assets.Resources.Scripts.SaveLoad
             {
                 BinaryFormatter bf = new BinaryFormatter();
                 FileStream file = File.Create(Application.persistentDataPath + "/" + fileName);
-                bf.Serialize(file, objectToSave);
-                file.Close();
+                try
+                {
+                    bf.Serialize(file, objectToSave);
+                }
+                finally
+                {
+                    file.Close();
+                }
             }
             catch (Exception ex) {
                 SimpleLogger.Error("Error during serialize object. " + ex);

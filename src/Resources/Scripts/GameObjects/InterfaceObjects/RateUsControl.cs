@@ -63,7 +63,7 @@ namespace Resources.Scripts.GameObjects.InterfaceObjects
             instanceTransform.anchorMin = Vector2.zero;
             instanceTransform.anchorMax = Vector2.one;
             instanceTransform.offsetMin = Vector2.zero;
-            instanceTransform.offsetMax = Vector2.one;
+            instanceTransform.offsetMax = Vector2.zero;
 
             setRateLaterButton();
             setRateNeverButton();

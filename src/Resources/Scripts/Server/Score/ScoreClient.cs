@@ -51,7 +51,7 @@ namespace Resources.Scripts.Server.Score
         private IEnumerator callScore(int count, int page, string uuid, Action<string> lambdaProcessJson)
         {
             string fullUrl = SCORE_URL + uuid + "?count=" + count + "&page=" + page;
-            UnityWebRequest www = UnityWebRequest.Get(fullUrl);
+            using UnityWebRequest www = UnityWebRequest.Get(fullUrl);
             yield return www.Send();
 
             // On a network error or a non-200 status the error is only logged and the callback is

@@ -60,9 +60,7 @@ namespace Assets.Resources.Scripts.GameObjects.Rating {
 				t.anchoredPosition3D = Vector3.zero;
 				t.localScale = Vector3.one;
 				t.offsetMin = Vector2.zero;
-				// The max offset is one unit, not zero, so the panel stretches one unit past the
-				// top-right corner of its parent.
-				t.offsetMax = Vector2.one;
+				t.offsetMax = Vector2.zero;
 				instance.SetActive(false);
 			} catch (System.Exception ex) {
 				SimpleLogger.Error(ex.Message);

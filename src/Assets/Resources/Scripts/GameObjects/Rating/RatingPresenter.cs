@@ -143,8 +143,9 @@ namespace Assets.Resources.Scripts.GameObjects.Rating
                     return;
                 }
                 // Out-of-range input is only corrected in the field; the corrected text fires this
-                // handler again and that pass makes the request.
-                if (page > totalPage)
+                // handler again and that pass makes the request. Before the first answer the page
+                // count is unknown (-1), so no upper bound applies.
+                if (totalPage > 0 && page > totalPage)
                 {
                     pageNumberInputField.text = Convert.ToString(totalPage);
                 }
@@ -370,6 +371,9 @@ namespace Assets.Resources.Scripts.GameObjects.Rating
                         }
                     }
                 }
+                // Cleared also when the field was not set (an excluded player, or the same page), so
+                // the user's next page change is not skipped.
+                firstRatingRequestDuringSession = false;
             }
         }
     }

@@ -109,8 +109,9 @@ namespace Assets.Resources.Scripts.GameObjects.Shop.Items
                 return string.Empty;
             }
             // Chooses the Russian plural form from the last digit: 1 gives эссенция, 2 to 4 give
-            // эссенции, others эссенций. Only 11 is excluded, so 12 to 14 get the 2 to 4 form.
-            var digit = Mathf.CeilToInt(cost) % 10;
+            // эссенции, others эссенций. A number ending in 10 to 19 (e.g. 12, 113) counts as
+            // digit 0, so it gets эссенций.
+            var digit = Mathf.CeilToInt(cost) % 100 / 10 == 1 ? 0 : Mathf.CeilToInt(cost) % 10;
             var accumulatedStr = " Стоимость " + cost;
 
             if (digit == 1 && cost != 11)
