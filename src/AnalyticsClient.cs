@@ -319,7 +319,7 @@ public class AnalyticsClient : MonoBehaviour
 
     private AnalyticData load()
     {
-        AnalyticData result;
+        AnalyticData result = null;
         if (System.IO.File.Exists(Application.persistentDataPath + "/" + FILE_NAME))
         {
             try
@@ -346,16 +346,12 @@ public class AnalyticsClient : MonoBehaviour
             {
                 SimpleLogger.Error("Error during load serialized file: " + Application.persistentDataPath + "/" +
                                    FILE_NAME + "; Exception: " + e);
-                // A corrupt or unreadable file gives empty lists, which the next save writes over it.
-                result = new AnalyticData();
-                result.unsendedEventList = new List<Event>();
-                result.queuedEvents = new List<Event>();
             }
         }
-        else
+        if (result == null)
         {
-            // With no file, the client starts with empty lists and the user marked as not
-            // registered.
+            // With no file, or a corrupt or unreadable one, the client starts with empty lists and
+            // the user marked as not registered; the next save writes over a bad file.
             result = new AnalyticData();
             result.unsendedEventList = new List<Event>();
             result.queuedEvents = new List<Event>();

@@ -21,14 +21,9 @@ namespace Assets.Resources.Scripts.SaveLoad
             try
             {
                 BinaryFormatter bf = new BinaryFormatter();
-                FileStream file = File.Create(Application.persistentDataPath + "/" + fileName);
-                try
+                using (FileStream file = File.Create(Application.persistentDataPath + "/" + fileName))
                 {
                     bf.Serialize(file, objectToSave);
-                }
-                finally
-                {
-                    file.Close();
                 }
             }
             catch (Exception ex) {
