@@ -1,4 +1,5 @@
 using System;
+using Assets.Resources.Scripts.Sources;
 
 public class ScoreCalculator
 {
@@ -9,9 +10,9 @@ public class ScoreCalculator
     /// </summary>
     public static int getScore(int attempts, int difficulty)
     {
-        if (attempts > 10) 
+        if (attempts > Settings.MAX_ATTEMPTS) 
         { 
-            attempts = 10; 
+            attempts = Settings.MAX_ATTEMPTS; 
         }
         float attemptsPercent = (11 - attempts) / 10.0f;
         // Convert.ToInt32 rounds half to even rather than truncating.

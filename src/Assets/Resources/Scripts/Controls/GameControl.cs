@@ -137,17 +137,17 @@ namespace Assets.Resources.Scripts.Controls {
         /// The quests screen is hidden before the scenario is shown, and the index is recorded only
         /// after show succeeds.
         /// </summary>
-        public static void showScenario(int number) {
+        public static void showScenario(int index) {
             interfaceControl.showQuestsScreen(false);
-            scenarios[number].show();
-            currentScenarioIdx = number;
+            scenarios[index].show();
+            currentScenarioIdx = index;
         }
 
         public static void showScenario(string name) {
-            int number = getIndexOfScenarioByName(name);
+            int index = getIndexOfScenarioByName(name);
             interfaceControl.showQuestsScreen(false);
-            scenarios[number].show();
-            currentScenarioIdx = number;
+            scenarios[index].show();
+            currentScenarioIdx = index;
         }
 
         public static void showQuestsOfScenario(string scenarioName) {
@@ -202,24 +202,24 @@ namespace Assets.Resources.Scripts.Controls {
         /// Negative amounts are always applied; positive ones obey the bottle limit unless
         /// ignoreLimit is set.
         /// </summary>
-        public static void addInk(int number, bool ignoreLimit) {
-            if (number != 0) {
-                if (number < 0) {
-                    ink.changeValue(number);
+        public static void addInk(int amount, bool ignoreLimit) {
+            if (amount != 0) {
+                if (amount < 0) {
+                    ink.changeValue(amount);
                 }
                 else {
                     if (!ignoreLimit) {
                         // When ink is already above the limit a positive addition is dropped; at
                         // or below it the result is capped at the limit.
                         if (ink.getValue() <= Settings.inkBottleNum) {
-                            ink.changeValue(number);
+                            ink.changeValue(amount);
                             if (ink.getValue() > Settings.inkBottleNum) {
                                 ink.setValue(Settings.inkBottleNum);
                             }
                         }
                     }
                     else {
-                        ink.changeValue(number);
+                        ink.changeValue(amount);
                     }
                 }
 
@@ -254,7 +254,7 @@ namespace Assets.Resources.Scripts.Controls {
                         // matches the resumed quest.
                         showQuestsOfScenario(scenario);
                         SceneControl.pauseGameWithScene(TScenes.QuestScene,
-                            new Action<IDictionary<string, string>, List<ChangedItemObj>, List<ItemObj>, List<int>>(quest.questEndCallback));
+                            quest.questEndCallback);
                         return;
                     }
                 }
@@ -274,9 +274,9 @@ namespace Assets.Resources.Scripts.Controls {
 
             InterfaceControl.setMoneyText(money.getValue());
 
-            GameObject obj = GameObject.Find("ShopMoneyText");
-            if (obj != null) {
-                obj.GetComponent<Text>().text = "x " + money;
+            GameObject shopMoneyText = GameObject.Find("ShopMoneyText");
+            if (shopMoneyText != null) {
+                shopMoneyText.GetComponent<Text>().text = "x " + money;
             }
         }
 

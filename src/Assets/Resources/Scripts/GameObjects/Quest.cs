@@ -40,7 +40,7 @@ namespace Assets.Resources.Scripts.GameObjects {
 			// description are looked up by the new name.
 			if (name == "Игра в \"кошки-мышки\"") {
 				name = "Игра в Кошки-Мышки";
-				GameControl.addInk(number: 3, ignoreLimit: true);
+				GameControl.addInk(amount: 3, ignoreLimit: true);
 				attempts = 0;
 				MessageControl.showMessage("Вы получили подарок +3 чернила. Приносим свои извинения за возникшие проблемы с квестом \"Кошки-Мышки\"");
 			}
@@ -186,13 +186,13 @@ namespace Assets.Resources.Scripts.GameObjects {
 				// FirstOrDefault on a struct list gives a default ItemObj when no description
 				// matches, so isSingular is then called on that default.
 				ItemObj itemDescription = itemsDescription.FirstOrDefault(o => o.name == item.name);
-				string il =  String.Format("{0} {1}", 
+				string itemLine =  String.Format("{0} {1}", 
 					item.name, 
 					!itemDescription.isSingular() ? 
 						item.number + " " + itemDescription.text : 
 						""
 					);
-				itemsText += "\n" + il;
+				itemsText += "\n" + itemLine;
 			}
 		}
 
@@ -277,21 +277,20 @@ namespace Assets.Resources.Scripts.GameObjects {
 					// Replays of a passed quest cost no ink and leave attempts unchanged, so their
 					// score stays fixed.
 					if (!isPassed) {
-						GameControl.addInk(number: -1, ignoreLimit: false);
+						GameControl.addInk(amount: -1, ignoreLimit: false);
 						// The count stops growing once it passes 10, so attempts tops out at 11
 						// and the score formula never sees larger values.
-						if (attempts <= 10) {
+						if (attempts <= Settings.MAX_ATTEMPTS) {
 							attempts++;
 						}
 					}
-					int type = 0;
 					IDictionary<string, string> param = new Dictionary<string, string>();
 					param.Add("questName", quest.name);
 					param.Add("author", parent.getAuthor());
 					param.Add("inkUsed", (!isPassed).ToString());
 					param.Add("attempts", attempts.ToString());
 					param.Add("isPurchaser", SaveLoader.getPlayerPrefString(PrefsEnum.PURCHASING_PLAYER.ToString()));
-					AnalyticsClient.sendEvent((EventEnum)type, param);
+					AnalyticsClient.sendEvent(EventEnum.QUEST_STARTED, param);
 					// load the quest scene
 					SceneControl.setItemList(startItems);
 					SceneControl.setStringParam(SceneParameterEnum.questNumber, i.ToString());
@@ -326,7 +325,6 @@ namespace Assets.Resources.Scripts.GameObjects {
 					// Score is computed from attempts before isPassed flips, so it matches the
 					// value getQuestScore will report from now on.
 					int score = ScoreCalculator.getScore(attempts, difficulty);
-					int type = 1;
 					IDictionary<string, string> param = new Dictionary<string, string>();
 					param.Add("questName", name);
 					param.Add("author", parent.getAuthor());
@@ -334,7 +332,7 @@ namespace Assets.Resources.Scripts.GameObjects {
 					param.Add("score", score.ToString());
 					param.Add("step_history", String.Join (",", passedSteps.Select(x => x.ToString()).ToArray ()));
 					param.Add("current_total_score", (GameControl.getScore() + score).ToString());
-					AnalyticsClient.sendEvent((EventEnum)type, param, true);
+					AnalyticsClient.sendEvent(EventEnum.QUEST_PASSED, param, true);
 					setScore(score);
 					parent.questPassed(id, score);
 					// Set only after questPassed and setScore, so the analytics event and the
@@ -356,10 +354,10 @@ namespace Assets.Resources.Scripts.GameObjects {
 							"Поздравляем",
 							"Отлично сработано! Вы прошли квест с первого раза и получаете " + score + " очков из " + score,
 							afterStoryPassed);
-					} else if (attempts >= 10) {
+					} else if (attempts >= Settings.MAX_ATTEMPTS) {
 							MessageControl.showMessageBox(
 							"Поздравляем",
-							"Это было трудно, но вы закончили историю с " + 10 +
+							"Это было трудно, но вы закончили историю с " + Settings.MAX_ATTEMPTS +
 							" или больше попыток, поэтому получаете " + score + " очков из " +
 							ScoreCalculator.getMaxScore(difficulty),
 							afterStoryPassed);
@@ -382,23 +380,21 @@ namespace Assets.Resources.Scripts.GameObjects {
 					// failed run does not count against the score. If attempts was already past 10
 					// and not incremented, this still lowers it by one.
 					attempts = attempts - 1;
-					GameControl.addInk(number: 1, ignoreLimit: true);
-					int type = 15;
+					GameControl.addInk(amount: 1, ignoreLimit: true);
 					IDictionary<string, string> param = new Dictionary<string, string>();
 					param.Add("questName", name);
 					param.Add("attempts", attempts.ToString());
 					param.Add("step_history", String.Join (",", passedSteps.Select(x => x.ToString()).ToArray ()));
-					AnalyticsClient.sendEvent((EventEnum)type, param, true);
+					AnalyticsClient.sendEvent(EventEnum.QUEST_ERROR, param, true);
 				} else
 					MessageControl.showMessage("Вы проиграли. Попробуйте другой путь");
 			} else {
 				if (isError) {
 					MessageControl.showMessage("В квесте возникла непредвиденная ошибка! Приносим свои извинения. Вы можете попробовать другой путь. Уже работаем над этим!");
-					int type = 15;
 					IDictionary<string, string> param = new Dictionary<string, string>();
 					param.Add("questName", name);
 					param.Add("step_history", String.Join (",", passedSteps.Select(x => x.ToString()).ToArray ()));
-					AnalyticsClient.sendEvent((EventEnum)type, param, true);
+					AnalyticsClient.sendEvent(EventEnum.QUEST_ERROR, param, true);
 				}
 			}
 			GameControl.saveGameDataWithCondition(true);
@@ -442,11 +438,10 @@ namespace Assets.Resources.Scripts.GameObjects {
 		}
 
 		private void sendRateEvent(int rating) {
-			int type = 5;
 			IDictionary<string, string> param = new Dictionary<string, string>();
 			param.Add("questName", name);
 			param.Add("rating", rating.ToString());
-			AnalyticsClient.sendEvent((EventEnum)type, param);
+			AnalyticsClient.sendEvent(EventEnum.QUEST_RATED, param);
 		}
 
 		private void setScore(int score) {

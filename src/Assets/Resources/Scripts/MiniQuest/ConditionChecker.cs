@@ -35,8 +35,7 @@ namespace Assets.Resources.Scripts.MiniQuest
         private static string replaceFirstOccurrence(string Source, string Find, string Replace)
         {
             int Place = Source.IndexOf(Find);
-            string result = Source.Remove(Place, Find.Length).Insert(Place, Replace);
-            return result;
+            return Source.Remove(Place, Find.Length).Insert(Place, Replace);
         }
 
         private static string processPredicates(List<int> stepsPassed, List<ChangedItemObj> itemsHave,
@@ -62,18 +61,18 @@ namespace Assets.Resources.Scripts.MiniQuest
                 }
                 else
                 {
-                    var stringStepId = predicate.Replace("!", String.Empty).Replace("I", String.Empty);
+                    var stringItemId = predicate.Replace("!", String.Empty).Replace("I", String.Empty);
                     int charIdx;
-                    if (stringStepId.IndexOf(":", StringComparison.Ordinal) == -1)
+                    if (stringItemId.IndexOf(":", StringComparison.Ordinal) == -1)
                     {
-                        charIdx = stringStepId.Length;
+                        charIdx = stringItemId.Length;
                     }
                     else
                     {
-                        charIdx = stringStepId.IndexOf(":", StringComparison.Ordinal);
+                        charIdx = stringItemId.IndexOf(":", StringComparison.Ordinal);
                     }
 
-                    var id = Convert.ToInt32(stringStepId.Substring(0, charIdx));
+                    var id = Convert.ToInt32(stringItemId.Substring(0, charIdx));
                     var itemDescription = itemDescriptions.FirstOrDefault(obj => obj.id == id);
                     if (itemDescription == null)
                     {
@@ -180,8 +179,7 @@ namespace Assets.Resources.Scripts.MiniQuest
                 var expression = new Expression(text);
                 // The cast expects an int result from NCalc; any other result type raises the same
                 // formula error as a parse failure.
-                var result = (int) expression.Evaluate();
-                return result;
+                return (int) expression.Evaluate();
             }
             catch (Exception e)
             {

@@ -7,6 +7,7 @@ using Assets.Resources.Scripts.GameObjects.Enums;
 using Assets.Resources.Scripts.GameObjects.InterfaceShortScripts;
 using Assets.Resources.Scripts.MiniQuest.Structure;
 using Assets.Resources.Scripts.SaveLoad;
+using Assets.Resources.Scripts.Sources;
 using Assets.Resources.Scripts.Utils;
 using CompleteProject;
 using JetBrains.Annotations;
@@ -260,9 +261,9 @@ namespace Assets.Resources.Scripts.MiniQuest
         [UsedImplicitly]
         public void switchTextPage(bool toNext)
         {
-            var descrptionTextCompnenet = descriptionText.GetComponent<TextMeshProUGUI>();
-            var currentPage = descrptionTextCompnenet.pageToDisplay;
-            var numberOfPages = descrptionTextCompnenet.textInfo.pageCount;
+            var descriptionTextComp = descriptionText.GetComponent<TextMeshProUGUI>();
+            var currentPage = descriptionTextComp.pageToDisplay;
+            var numberOfPages = descriptionTextComp.textInfo.pageCount;
 
             if (toNext)
             {
@@ -270,7 +271,7 @@ namespace Assets.Resources.Scripts.MiniQuest
                 {
                     MusicControl.playPageSlipSound();
                     prevPageButton.GetComponent<Button>().interactable = true;
-                    descrptionTextCompnenet.pageToDisplay += 1;
+                    descriptionTextComp.pageToDisplay += 1;
                 }
             }
             else
@@ -282,22 +283,22 @@ namespace Assets.Resources.Scripts.MiniQuest
                         MusicControl.playPageSlipSound();
                         // History is shown only once: it is prepended to the current text and then
                         // cleared, so later back presses just page within the combined text.
-                        descrptionTextCompnenet.text = textHistory + descrptionTextCompnenet.text;
-                        descrptionTextCompnenet.ForceMeshUpdate();
+                        descriptionTextComp.text = textHistory + descriptionTextComp.text;
+                        descriptionTextComp.ForceMeshUpdate();
                         textHistory = string.Empty;
 
-                        var numOfPageWithHistory = descrptionTextCompnenet.textInfo.pageCount;
+                        var numOfPageWithHistory = descriptionTextComp.textInfo.pageCount;
                         if (numOfPageWithHistory != 1)
                         {
                             // Lands on the last page of the prepended history, just before the
                             // pages that were already showing; e.g. 5 pages total with 2 current
                             // gives page 3.
-                            descrptionTextCompnenet.pageToDisplay =
-                                descrptionTextCompnenet.textInfo.pageCount - numberOfPages;
+                            descriptionTextComp.pageToDisplay =
+                                descriptionTextComp.textInfo.pageCount - numberOfPages;
                         }
                         else // if no description history, but quest history
                         {
-                            descrptionTextCompnenet.pageToDisplay = 1;
+                            descriptionTextComp.pageToDisplay = 1;
                         }
 
                         nextPageButton.GetComponent<Button>().interactable = true;
@@ -307,12 +308,12 @@ namespace Assets.Resources.Scripts.MiniQuest
                 {
                     MusicControl.playPageSlipSound();
                     nextPageButton.GetComponent<Button>().interactable = true;
-                    descrptionTextCompnenet.pageToDisplay -= 1;
+                    descriptionTextComp.pageToDisplay -= 1;
                 }
             }
 
-            numberOfPages = descrptionTextCompnenet.textInfo.pageCount;
-            currentPage = descrptionTextCompnenet.pageToDisplay;
+            numberOfPages = descriptionTextComp.textInfo.pageCount;
+            currentPage = descriptionTextComp.pageToDisplay;
 
             // Button states are recomputed after the page change, since prepending history changes
             // the page count.
@@ -392,7 +393,7 @@ namespace Assets.Resources.Scripts.MiniQuest
                     if (!isPassedQuest)
                     {
                         cost = parseSteps(forkPoint.passedSteps).Count;
-                        cost = cost > 30 ? 30 : cost;
+                        cost = cost > Settings.LOAD_LAST_FORK_COST_LIMIT ? Settings.LOAD_LAST_FORK_COST_LIMIT : cost;
                     }
                 }
                 catch (Exception e)
@@ -413,7 +414,7 @@ namespace Assets.Resources.Scripts.MiniQuest
                         () => { endQuest(false); },
                         DialogBoxImageEnum.MONEY);
                 }
-                else if (cost <= 8)
+                else if (cost <= Settings.AD_COST_LIMIT)
                 {
                     MessageControl.showDialog(
                         "Игра окончена",
@@ -598,27 +599,27 @@ namespace Assets.Resources.Scripts.MiniQuest
 
                 // Singular items show only the name; others show the name, then the count and the
                 // item text.
-                var str = string.Format("{0} {1}", item.name,
+                var itemText = string.Format("{0} {1}", item.name,
                     itemObj.isSingular()
                         ? string.Empty
                         : item.number + " " + itemObj.text);
-                addItemToUi(str);
+                addItemToUi(itemText);
             }
         }
 
         private void addItemToUi(string itemText)
         {
             var styleIndex = SaveLoader.getPlayerPrefInt(PrefsEnum.QUEST_STYLE.ToString());
-            var go = (GameObject) Instantiate(UnityEngine.Resources.Load("Prefabs/QuestStyle/Item_" + styleIndex), Vector3.zero,
+            var itemObject = (GameObject) Instantiate(UnityEngine.Resources.Load("Prefabs/QuestStyle/Item_" + styleIndex), Vector3.zero,
                 Quaternion.identity);
-            go.transform.SetParent(panelItems.transform);
+            itemObject.transform.SetParent(panelItems.transform);
 
-            var rtr = go.GetComponent<RectTransform>();
+            var rtr = itemObject.GetComponent<RectTransform>();
             rtr.anchoredPosition3D = Vector3.zero;
             rtr.localScale = Vector3.one;
 
-            var text = go.transform.Find("Text").gameObject.GetComponent<Text>();
-            text.text = itemText;
+            var label = itemObject.transform.Find("Text").gameObject.GetComponent<Text>();
+            label.text = itemText;
         }
 
         public void endQuest(bool success, bool error = false)
@@ -637,7 +638,7 @@ namespace Assets.Resources.Scripts.MiniQuest
                 {
                     if (itemDescription.isShare())
                     {
-                        var itemObj = currentItems.FirstOrDefault(obj => obj.name == itemDescription.name);
+                        var itemObj = currentItems.FirstOrDefault(item => item.name == itemDescription.name);
                         if (itemObj != null)
                         {
                             resultList.Add(itemObj);
@@ -667,19 +668,19 @@ namespace Assets.Resources.Scripts.MiniQuest
             // The prefab is chosen by the saved style index, so a prefab must exist for every
             // index in use.
             var styleIndex = SaveLoader.getPlayerPrefInt(PrefsEnum.QUEST_STYLE.ToString());
-            var go = (GameObject) Instantiate(UnityEngine.Resources.Load("Prefabs/QuestStyle/ActionButton_" + styleIndex),
+            var button = (GameObject) Instantiate(UnityEngine.Resources.Load("Prefabs/QuestStyle/ActionButton_" + styleIndex),
                 Vector3.zero, Quaternion.identity);
-            go.transform.SetParent(parent.transform);
-            go.GetComponent<LayoutElement>().minHeight = buttonHeight;
+            button.transform.SetParent(parent.transform);
+            button.GetComponent<LayoutElement>().minHeight = buttonHeight;
 
-            var rtr = go.GetComponent<RectTransform>();
+            var rtr = button.GetComponent<RectTransform>();
             rtr.anchoredPosition3D = Vector3.zero;
             rtr.localScale = Vector3.one;
 
-            var titleGo = go.transform.Find("Text").gameObject;
-            var text = titleGo.GetComponent<Text>();
-            text.text = textButton;
-            return go;
+            var titleGo = button.transform.Find("Text").gameObject;
+            var titleText = titleGo.GetComponent<Text>();
+            titleText.text = textButton;
+            return button;
         }
     }
 }

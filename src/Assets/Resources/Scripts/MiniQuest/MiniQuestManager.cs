@@ -71,9 +71,9 @@ namespace Assets.Resources.Scripts.MiniQuest
 			{
 				XmlSerializer deserializer = new XmlSerializer(typeof(QuestCollection));
 
-				var services = (QuestCollection)deserializer.Deserialize(stringReader);
+				var questCollection = (QuestCollection)deserializer.Deserialize(stringReader);
 
-				var deserializedQuests = services.quests;
+				var deserializedQuests = questCollection.quests;
 
 				if (SimpleLogger.activeLogs.Contains(LogType.QUESTS))
 				{
@@ -96,20 +96,20 @@ namespace Assets.Resources.Scripts.MiniQuest
 			// Every step gets a node before any answer is linked, so a goto may point at a step
 			// defined later in the file. A duplicate step id makes Add throw, which aborts loading
 			// the whole catalog.
-			foreach (var item in quest.steps)
+			foreach (var step in quest.steps)
 			{
-				idToNode.Add(item.id, new MiniStep(item.id));
+				idToNode.Add(step.id, new MiniStep(step.id));
 			}
 
-			foreach (var item in quest.steps)
+			foreach (var step in quest.steps)
 			{
-				idToNode[item.id]._description = item.text;
+				idToNode[step.id]._description = step.text;
 
 				// An end step ignores its answers and gets a single button that offers to continue
 				// instead of moving to another step.
-				if (!item.isEnd())
+				if (!step.isEnd())
 				{
-					foreach (var answer in item.answers)
+					foreach (var answer in step.answers)
 					{
 						MiniStep nextGameStep;
 
@@ -137,7 +137,7 @@ namespace Assets.Resources.Scripts.MiniQuest
 							});
 						}
 
-						idToNode[item.id].addAnswer(
+						idToNode[step.id].addAnswer(
 							answer.text,
 							answer.condition,
 							actionOnClick(answer.items, nextGameStep, quest.itemsDescriptions));
@@ -148,11 +148,11 @@ namespace Assets.Resources.Scripts.MiniQuest
 					// The loop variable is copied so the closure reads this step's success and
 					// score when the button is clicked. A step counts as won if it is marked
 					// success or its score is above 450, so a score of exactly 450 does not count.
-					StepObj local = item;
-					idToNode[item.id].addAnswer("Закончить квест", string.Empty, (List<ChangedItemObj> itemsHave) => 
+					StepObj endStep = step;
+					idToNode[step.id].addAnswer("Закончить квест", string.Empty, (List<ChangedItemObj> itemsHave) => 
 					{
-						bool success = local.isSuccress()
-							|| local.score > 450;
+						bool success = endStep.isSuccress()
+							|| endStep.score > 450;
 						MQR.instance.showContinueQuestOffer(success);
 					});
 				}
@@ -193,7 +193,7 @@ namespace Assets.Resources.Scripts.MiniQuest
 							throw new Exception("Unknown item in answer: " + changedItem);
 						}
 
-						var stringBuilder = string.Format(
+						var changeText = string.Format(
 							"{0} {1}",
 							changedItem.name,
 							itemDescription.isSingular() ? string.Empty : (
@@ -213,7 +213,7 @@ namespace Assets.Resources.Scripts.MiniQuest
 								itemsHave.Add(new ChangedItemObj(changedItem));
 								if (!itemDescription.isHidden())
 								{
-									messages.Add("Вы получили " + stringBuilder);
+									messages.Add("Вы получили " + changeText);
 								}
 							}
 						}
@@ -226,7 +226,7 @@ namespace Assets.Resources.Scripts.MiniQuest
 								itemsHave.Remove(itemsHave.First(o => o.name == changedItem.name));
 								if (!itemDescription.isHidden())
 								{
-									messages.Add("Вы потеряли " + stringBuilder);
+									messages.Add("Вы потеряли " + changeText);
 								}
 							}
 						}
@@ -246,11 +246,11 @@ namespace Assets.Resources.Scripts.MiniQuest
 							} else if (!itemDescription.isHidden()) {
 								if (changedItem.number < 0)
 								{
-									messages.Add("Вы потеряли " + stringBuilder);
+									messages.Add("Вы потеряли " + changeText);
 								}
 								else
 								{
-									messages.Add("Вы получили " + stringBuilder);
+									messages.Add("Вы получили " + changeText);
 								}
 							}
 						}
@@ -258,8 +258,7 @@ namespace Assets.Resources.Scripts.MiniQuest
 
 					if (messages.Count != 0)
 					{
-						var text = string.Join("\n", messages.ToArray());
-						MessageControl.showMessage(text);
+						MessageControl.showMessage(string.Join("\n", messages.ToArray()));
 					}
 
 				}
@@ -285,9 +284,9 @@ namespace Assets.Resources.Scripts.MiniQuest
 					}
 					if (screen.answers != null)
 					{
-						foreach (var condition in screen.answers)
+						foreach (var answer in screen.answers)
 						{
-							SimpleLogger.Log(LogType.QUESTS, condition.text + ":" + condition.condition);
+							SimpleLogger.Log(LogType.QUESTS, answer.text + ":" + answer.condition);
 						}
 					}
 				}

@@ -55,8 +55,7 @@ namespace Assets.Resources.Scripts.MiniQuest
         public IMiniQuest getMiniQuest(string name)
         {
             IMiniQuest quest;
-            bool gg = questsMap.TryGetValue(name, out quest);
-            if (gg)
+            if (questsMap.TryGetValue(name, out quest))
             {
                 return quest;
             }

@@ -31,7 +31,7 @@ namespace Assets.Resources.Scripts.MiniQuest
 		private readonly List<GameObject> buttons = new List<GameObject>();
 		private string iconName = string.Empty;
 		private float buttonHeight;
-		private MusicControl audioSource;
+		private MusicControl musicControl;
 		private const string BACKGROUND_MUSIC_NAME = "start_quest_music";
 		private List<ChangedItemObj> currentItems;
 		private List<ItemObj> itemsDescriptions;
@@ -87,7 +87,7 @@ namespace Assets.Resources.Scripts.MiniQuest
 			var startQuest = StartMiniQuestCatalog.instance.questsMap.ToList()[indexStartQuest].Value;
 			if (startQuest == null) throw new Exception("Quest not found in questMap by name:Стартовый квест");
 			itemsDescriptions = startQuest.getItemsDescriptions();
-			setPlayerPrefs();
+			setDescriptionFontSize();
 
 			MessageControl.instantiateForNewScene(TScenes.StartQuestScene);
 
@@ -110,8 +110,8 @@ namespace Assets.Resources.Scripts.MiniQuest
 					DialogBoxImageEnum.EMPTY);
 			});
 			// Fetched before runQuest because the first step's buttons subscribe
-			// audioSource.playMightClick.
-			audioSource = GameObject.Find("MusicObjectContainer").GetComponent<MusicControl>();
+			// musicControl.playMightClick.
+			musicControl = GameObject.Find("MusicObjectContainer").GetComponent<MusicControl>();
 			runQuest(startQuest);
 			// The scene's own camera is switched off after the quest panel is built, so only one
 			// camera renders.
@@ -148,10 +148,10 @@ namespace Assets.Resources.Scripts.MiniQuest
 				{
 					Destroy(iconAward);
 				});
-				var imageF = iconAward.transform.Find("Panel/Image").gameObject.GetComponent<Image>();
+				var iconImage = iconAward.transform.Find("Panel/Image").gameObject.GetComponent<Image>();
 				// The sprite name is genre id followed by gender id, e.g. genre "3" and gender "2"
 				// load "32".
-				imageF.sprite = UnityEngine.Resources.Load<Sprite>("Images/Interface/RatingScene/PlayerIcons/" + 
+				iconImage.sprite = UnityEngine.Resources.Load<Sprite>("Images/Interface/RatingScene/PlayerIcons/" + 
 				                                       SaveLoader.getPlayerPrefString(PrefsEnum.PREFERRED_GENRE) + 
 				                                       SaveLoader.getPlayerPrefString(PrefsEnum.GENDER));
 			}
@@ -162,7 +162,7 @@ namespace Assets.Resources.Scripts.MiniQuest
 			}
 		}
 
-		private void setPlayerPrefs()
+		private void setDescriptionFontSize()
 		{
 			try
 			{
@@ -274,7 +274,7 @@ namespace Assets.Resources.Scripts.MiniQuest
 					var answerStepForLoop = answer; // noqa: avoid access to modified closure
 					// The click sound is added first, so it plays before the step action and icon
 					// logic.
-					button.GetComponent<Button>().onClick.AddListener(audioSource.playMightClick);
+					button.GetComponent<Button>().onClick.AddListener(musicControl.playMightClick);
 					if (answer.text == "меня зовут...")
 					{
 						// This answer opens the nickname popup first and runs its step action only
@@ -337,8 +337,7 @@ namespace Assets.Resources.Scripts.MiniQuest
 		{
 			return () =>
 			{
-				var text = answer.text;
-				determinePlayerIcon(text);
+				determinePlayerIcon(answer.text);
 			};
 		}
 
@@ -482,9 +481,9 @@ namespace Assets.Resources.Scripts.MiniQuest
 			var rectT = instance.GetComponent<RectTransform>();
 			rectT.anchoredPosition3D = Vector3.zero;
 			rectT.localScale = Vector3.one;
-			var text = instance.transform.Find("Text").gameObject;
-			var t1 = text.GetComponent<Text>();
-			t1.text = textButton;
+			var textObject = instance.transform.Find("Text").gameObject;
+			var buttonText = textObject.GetComponent<Text>();
+			buttonText.text = textButton;
 
 			return instance;
 		}

@@ -46,8 +46,8 @@ namespace Assets.Resources.Scripts.Sources
         public const float QUEST_SIZE = 0.1486f;
 
         /// <summary>
-        /// This matches the cap of 10 that ScoreCalculator.getScore hardcodes; if one changes, the
-        /// other has to change with it.
+        /// ScoreCalculator.getScore caps attempts at this; its (11 - attempts) / 10.0f assumes 10, so
+        /// if this changes, that has to change with it.
         /// </summary>
         public const int MAX_ATTEMPTS = 10;
 

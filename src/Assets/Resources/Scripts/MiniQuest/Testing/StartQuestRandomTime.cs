@@ -44,9 +44,8 @@ namespace Assets.Resources.Scripts.MiniQuest.Testing
         public void StartRandomQuest()
         {
             var quests = MiniQuestCatalog.instance.questsMap.Values.ToList();
-            var questsCount = quests.Count;
             // Upper bound is exclusive, giving 0 to count-1; an empty catalog always gives 0.
-            var index = random.Next(0, questsCount);
+            var index = random.Next(0, quests.Count);
             SceneControl.setStringParam("questNumber", index.ToString());
             SceneControl.setStringParam("questName", quests[index].name);
             SceneControl.setItemList(new System.Collections.Generic.List<ChangedItemObj>());
