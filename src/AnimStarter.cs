@@ -15,8 +15,7 @@ public class AnimStarter : MonoBehaviour
     {
         try
         {
-            bool isOpen = animator.GetBool("isOpen");
-            animator.SetBool("isOpen", !isOpen);
+            animator.SetBool("isOpen", !animator.GetBool("isOpen"));
         }
         catch(System.Exception ex)
         {
@@ -31,8 +30,7 @@ public class AnimStarter : MonoBehaviour
     {
         try
         {
-            bool show = animator.GetBool("show");
-            animator.SetBool("show", !show);
+            animator.SetBool("show", !animator.GetBool("show"));
         }
         catch(System.Exception ex)
         {
@@ -45,8 +43,7 @@ public class AnimStarter : MonoBehaviour
     {
         try
         {
-            bool isShowing = animator.GetBool("isShowing");
-            animator.SetBool("isShowing", !isShowing);
+            animator.SetBool("isShowing", !animator.GetBool("isShowing"));
         }
         catch (System.Exception ex)
         {

@@ -83,12 +83,11 @@ public class InterfaceControl : MonoBehaviour
                 SaveLoader.savePlayerPref(PrefsEnum.PREFERRED_GENRE, genreString);
                 SaveLoader.savePlayerPref(PrefsEnum.GENDER, genderString);
                 setPlayerPicture();
-                int eventEnum = (int)EventEnum.player_info_set;
                 IDictionary<string, string> parameters = new Dictionary<string, string>();
                 parameters.Add("username", SaveLoader.getPlayerPrefString(PrefsEnum.NICK));
                 parameters.Add("image_id", genreString + genderString);
                 parameters.Add("gender", genderString);
-                AnalyticsClient.sendEvent((EventEnum)eventEnum, parameters);
+                AnalyticsClient.sendEvent(EventEnum.player_info_set, parameters);
                 SaveLoader.savePlayerPref(PrefsEnum.USER_INFO_ALREADY_FORCED, true);
             }            
         }
@@ -104,13 +103,13 @@ public class InterfaceControl : MonoBehaviour
         AwardControl.awardPlayerOnce("CanvasMain", "Спасибо за то, что вы с нами!", 30, PrefsEnum.GOT_LOVE_BONUS);
     }
 
-    public static void setButtonInfoInteractivity(bool flag)
+    public static void setButtonInfoInteractivity(bool interactable)
     {
         try
         {
             if (buttonInfo != null)
             {
-                buttonInfo.GetComponent<Button>().interactable = flag;
+                buttonInfo.GetComponent<Button>().interactable = interactable;
             }
         }
         catch (Exception ex)
@@ -121,11 +120,11 @@ public class InterfaceControl : MonoBehaviour
 
     private void errorRecovery()
     {
-        String lastUsedApp = SaveLoader.getPlayerPrefString(PrefsEnum.LAST_PLAYED_APP_VERSION);
+        String lastPlayedAppVersion = SaveLoader.getPlayerPrefString(PrefsEnum.LAST_PLAYED_APP_VERSION);
         bool bonusPayed = SaveLoader.getPlayerPrefBool(PrefsEnum.BONUS_FROM_213_PAYED);
         // Pays the 100 bonus only to players whose last version was "2.1.4", and only once,
         // because of the BONUS_FROM_213_PAYED flag.
-        if(lastUsedApp == "2.1.4" && !bonusPayed)
+        if(lastPlayedAppVersion == "2.1.4" && !bonusPayed)
         {
             AwardControl.awardPlayer("CanvasMain", "В результате небольшой ошибки, вы ушли в минус. Приносим свои извинения!", 100);
             SaveLoader.savePlayerPref(PrefsEnum.BONUS_FROM_213_PAYED, true);
@@ -149,12 +148,11 @@ public class InterfaceControl : MonoBehaviour
                 SaveLoader.savePlayerPref(PrefsEnum.PREFERRED_GENRE, "6");
                 SaveLoader.savePlayerPref(PrefsEnum.NICK, PlayerNickSaver.DEFAUL_PLAYER_NICK);
                 SaveLoader.savePlayerPref(PrefsEnum.START_QUEST_PASSED, true);
-                int eventEnum = (int)EventEnum.player_info_set;
                 IDictionary<string, string> parameters = new Dictionary<string, string>();
                 parameters.Add("username", SaveLoader.getPlayerPrefString(PrefsEnum.NICK));
                 parameters.Add("image_id", "61");
                 parameters.Add("gender", "1");
-                AnalyticsClient.sendEvent((EventEnum)eventEnum, parameters);
+                AnalyticsClient.sendEvent(EventEnum.player_info_set, parameters);
                 SaveLoader.savePlayerPref(PrefsEnum.USER_INFO_ALREADY_FORCED, true);
                 setPlayerPicture();
                 MusicControl.playMusic("wild_west");
@@ -174,20 +172,19 @@ public class InterfaceControl : MonoBehaviour
         if (oldPlayedVersion != appVersion || oldPlayedVersion == "false")
         {
             SaveLoader.savePlayerPref(PrefsEnum.LAST_PLAYED_APP_VERSION, appVersion);
-            string lastScreenVersion = SaveLoader.getPlayerPrefString(PrefsEnum.LAST_PLAYED_VERSION);
+            string lastPlayedVersion = SaveLoader.getPlayerPrefString(PrefsEnum.LAST_PLAYED_VERSION);
             // When LAST_PLAYED_VERSION holds a value, the event reports it as the old version, and
             // it is then reset to "false" so it is used only once.
-            if(lastScreenVersion != "false")
+            if(lastPlayedVersion != "false")
             {
-                oldPlayedVersion = lastScreenVersion;
+                oldPlayedVersion = lastPlayedVersion;
                 SaveLoader.savePlayerPref(PrefsEnum.LAST_PLAYED_VERSION, "false");
             }
-            int eventEnum = (int)EventEnum.version_updated;
             IDictionary<string, string> parameters = new Dictionary<string, string>();
             parameters.Add("old", oldPlayedVersion);
             parameters.Add("new", appVersion);
             parameters.Add("current_total_score", GameControl.getScore().ToString());
-            AnalyticsClient.sendEvent((EventEnum)eventEnum, parameters);
+            AnalyticsClient.sendEvent(EventEnum.version_updated, parameters);
         }
     }
 
@@ -203,11 +200,11 @@ public class InterfaceControl : MonoBehaviour
         }
     }
 
-    public static void setComingSoonVisiability(bool flag)
+    public static void setComingSoonVisiability(bool visible)
     {
         if(textComingSoon != null)
         {
-            textComingSoon.SetActive(flag);
+            textComingSoon.SetActive(visible);
         }
     }
 
@@ -348,9 +345,9 @@ public class InterfaceControl : MonoBehaviour
         }
     }
 
-    public void switchScenario(int num)
+    public void switchScenario(int step)
     {
-        GameControl.switchScenario(num);
+        GameControl.switchScenario(step);
     }
 
     #region Interface
@@ -407,8 +404,7 @@ public class InterfaceControl : MonoBehaviour
     {
         try
         {
-            bool flag = settingsAnimator.GetBool("isOpen");
-            return flag;
+            return settingsAnimator.GetBool("isOpen");
         }
         catch (Exception ex)
         {
@@ -421,8 +417,7 @@ public class InterfaceControl : MonoBehaviour
     {
         try
         {
-            bool flag = infoAnimator.GetBool("show");
-            return flag;
+            return infoAnimator.GetBool("show");
         }
         catch(Exception ex)
         {
@@ -456,19 +451,19 @@ public class InterfaceControl : MonoBehaviour
         }
     }
 
-    public void showQuestsScreen(bool flag)
+    public void showQuestsScreen(bool show)
     {
-        panelChoose.SetActive(!flag);
-        panelQuest.SetActive(flag);
-        if (flag)
+        panelChoose.SetActive(!show);
+        panelQuest.SetActive(show);
+        if (show)
         {
             PanelInfo.hideScenarioInfo();
         }
         // buttonInfo is hidden while quests are shown. tryClickButtonInfo and scenarioClick still
         // check it for null, because it is static and may not be found.
-        buttonInfo.SetActive(!flag);
-        GameObject.Find("BackgroundImage").GetComponent<Button>().interactable = !flag;
-        SimpleLogger.Log(LogType.TRACE_DEBUG, flag ? "Quest panel shown" : "Quest panel hiden");
+        buttonInfo.SetActive(!show);
+        GameObject.Find("BackgroundImage").GetComponent<Button>().interactable = !show;
+        SimpleLogger.Log(LogType.TRACE_DEBUG, show ? "Quest panel shown" : "Quest panel hiden");
     }
 
     public void musicVolumeUpdated()

@@ -89,27 +89,27 @@ public class PlayerLearning : MonoBehaviour
         tips.Add(tip);
     }
 
-    public void addNextTip(string text, string obj)
+    public void addNextTip(string text, string objectName)
     {
-        TipObject tip = new TipObject(text, obj, obj);
+        TipObject tip = new TipObject(text, objectName, objectName);
         tips.Add(tip);
     }
 
-    public void addNextTip(string text, string obj, bool isClickable)
+    public void addNextTip(string text, string objectName, bool isClickable)
     {
-        TipObject tip = new TipObject(text, obj, obj, isClickable);
+        TipObject tip = new TipObject(text, objectName, objectName, isClickable);
         tips.Add(tip);
     }
 
-    public void addNextTip(string text, string obj, float timeAwaiting)
+    public void addNextTip(string text, string objectName, float timeAwaiting)
     {
-        TipObject tip = new TipObject(text, obj, obj, timeAwaiting);
+        TipObject tip = new TipObject(text, objectName, objectName, timeAwaiting);
         tips.Add(tip);
     }
 
-    public void addNextTip(string text, string obj, float timeAwaiting, bool isClickable)
+    public void addNextTip(string text, string objectName, float timeAwaiting, bool isClickable)
     {
-        TipObject tip = new TipObject(text, obj, obj, timeAwaiting, isClickable);
+        TipObject tip = new TipObject(text, objectName, objectName, timeAwaiting, isClickable);
         tips.Add(tip);
     }
 
@@ -178,10 +178,10 @@ public class PlayerLearning : MonoBehaviour
                 buttonNextObject.SetActive(true);
             }
 
-            RectTransform rect = tip.getHighlightingObject().GetComponent<RectTransform>();
-            RectTransform myRect = highlightObject.GetComponent<RectTransform>();
-            myRect.sizeDelta = new Vector2(rect.rect.width, rect.rect.height);
-            highlightObject.transform.position = rect.position;
+            RectTransform targetRect = tip.getHighlightingObject().GetComponent<RectTransform>();
+            RectTransform highlightRect = highlightObject.GetComponent<RectTransform>();
+            highlightRect.sizeDelta = new Vector2(targetRect.rect.width, targetRect.rect.height);
+            highlightObject.transform.position = targetRect.position;
 
             Text text = textObject.GetComponent<Text>();
             // Takes whichever font is loaded first; which one that is depends on load order.
@@ -228,8 +228,8 @@ public class PlayerLearning : MonoBehaviour
     {
         try
         {
-            Button buttonPrev = highlightObject.GetComponent<Button>();
-            buttonPrev.onClick.RemoveAllListeners();
+            Button highlightButton = highlightObject.GetComponent<Button>();
+            highlightButton.onClick.RemoveAllListeners();
         }
         catch (Exception e) { }
 

@@ -24,7 +24,7 @@ public class PlayerShopLearning : MonoBehaviour {
     /// The tip text is also the key that showTip compares against to attach the ink purchase, so
     /// changing this text in one place only would stop the purchase from happening.
     /// </summary>
-    private const string BUT_ITEM_TIP_TEXT = "Нажмите \"Далее\" и мы купим +6 чернил! Они добавятся к тем, что у вас уже есть.";
+    private const string BUY_ITEM_TIP_TEXT = "Нажмите \"Далее\" и мы купим +6 чернил! Они добавятся к тем, что у вас уже есть.";
 
     /// <summary>
     /// Order matters: the panel objects must exist before the tips are built and shown, and the
@@ -50,7 +50,7 @@ public class PlayerShopLearning : MonoBehaviour {
         // This tip is clickable, so the player has to press the real tab, and the "Next" button
         // stays hidden for it.
         addNextTip("Давайте попробуйем преобразовать её в чернила! Для этого зайдем на вкладку \"Чернила\"", "ButtonNextTip", tabButton, false);
-        addNextTip(BUT_ITEM_TIP_TEXT, "ButtonNextTip");
+        addNextTip(BUY_ITEM_TIP_TEXT, "ButtonNextTip");
 
         //buying ink
         addNextTip("Поздравляю с первым приобретением! Вы можете посмотреть количество чернил в главном меню.", "ButtonNextTip");
@@ -115,38 +115,38 @@ public class PlayerShopLearning : MonoBehaviour {
     /// <summary>
     /// The single-name form uses the same object as both the click target and the highlight target.
     /// </summary>
-    public void addNextTip(string text, string obj) {
-        TipObject tipObj = new TipObject(text, obj, obj);
+    public void addNextTip(string text, string objectName) {
+        TipObject tipObj = new TipObject(text, objectName, objectName);
         tips.Add(tipObj);
     }
 
-    public void addNextTip(string text, GameObject obj, float timeAwaiting) {
-        TipObject tipObj = new TipObject(text, obj, timeAwaiting);
+    public void addNextTip(string text, GameObject targetGameObject, float timeAwaiting) {
+        TipObject tipObj = new TipObject(text, targetGameObject, timeAwaiting);
         tips.Add(tipObj);
     }
 
-    public void addNextTip(string text, GameObject obj) {
-        TipObject tipObj = new TipObject(text, obj);
+    public void addNextTip(string text, GameObject targetGameObject) {
+        TipObject tipObj = new TipObject(text, targetGameObject);
         tips.Add(tipObj);
     }
 
-    public void addNextTip(string text, GameObject obj, bool isClickable) {
-        TipObject tipObj = new TipObject(text, obj, isClickable);
+    public void addNextTip(string text, GameObject targetGameObject, bool isClickable) {
+        TipObject tipObj = new TipObject(text, targetGameObject, isClickable);
         tips.Add(tipObj);
     }
 
-    public void addNextTip(string text, string obj, bool isClickable) {
-        TipObject tipObj = new TipObject(text, obj, obj, isClickable);
+    public void addNextTip(string text, string objectName, bool isClickable) {
+        TipObject tipObj = new TipObject(text, objectName, objectName, isClickable);
         tips.Add(tipObj);
     }
 
-    public void addNextTip(string text, string obj, float timeAwaiting) {
-        TipObject tipObj = new TipObject(text, obj, obj, timeAwaiting);
+    public void addNextTip(string text, string objectName, float timeAwaiting) {
+        TipObject tipObj = new TipObject(text, objectName, objectName, timeAwaiting);
         tips.Add(tipObj);
     }
 
-    public void addNextTip(string text, string obj, float timeAwaiting, bool isClickable) {
-        TipObject tipObj = new TipObject(text, obj, obj, timeAwaiting, isClickable);
+    public void addNextTip(string text, string objectName, float timeAwaiting, bool isClickable) {
+        TipObject tipObj = new TipObject(text, objectName, objectName, timeAwaiting, isClickable);
         tips.Add(tipObj);
     }
 
@@ -228,9 +228,9 @@ public class PlayerShopLearning : MonoBehaviour {
             // on what Unity has loaded.
             text.font = UnityEngine.Resources.FindObjectsOfTypeAll<Font>()[0];
             text.text = tip.getText();
-            Button ans;
+            Button activeButton;
             if (!tip.isClickable()) {
-                ans = buttonNextObject.GetComponent<Button>();
+                activeButton = buttonNextObject.GetComponent<Button>();
                 buttonNextObject.SetActive(true);
                 // Only the last non-clickable tip relabels the button, telling the player it
                 // finishes the tutorial.
@@ -240,21 +240,21 @@ public class PlayerShopLearning : MonoBehaviour {
                 }
             }
             else {
-                ans = highlightObject.GetComponent<Button>();
+                activeButton = highlightObject.GetComponent<Button>();
                 buttonNextObject.SetActive(false);
             }
 
             // The listener order is: the tip's own action, an optional purchase, clearing all
             // listeners, then advancing. Clearing happens while the event is being invoked, and
             // the next tip then attaches fresh listeners.
-            ans.onClick.AddListener(() => tip.click());
-            if (tip.getText() == BUT_ITEM_TIP_TEXT)
-                ans.onClick.AddListener(() => buyInks());
-            ans.onClick.AddListener(() => removeAllListeners());
+            activeButton.onClick.AddListener(() => tip.click());
+            if (tip.getText() == BUY_ITEM_TIP_TEXT)
+                activeButton.onClick.AddListener(() => buyInks());
+            activeButton.onClick.AddListener(() => removeAllListeners());
             // The index is copied into a local so the lambda captures the value for this call. For
             // example, at idx 3 a click shows tip 4.
             int idxForLyambda = idx;
-            ans.onClick.AddListener(() => showTip(++idxForLyambda));
+            activeButton.onClick.AddListener(() => showTip(++idxForLyambda));
         } catch (Exception e) { //если вдруг не все нужные объекты поставили, то мы всё равно продолжаем работу
             Debug.Log("Problem in showing tip " + idx + ". " + e.Message);
             showTip(++idx);

@@ -13,8 +13,8 @@ namespace Resources.Scripts.StartQuest
 		/// <summary>
 		/// Durations are in seconds, as Time.deltaTime counts down from them.
 		/// </summary>
-		private const float HIDE_TIME_MS = 1f;
-		private const float APPEAR_TIME_MS = 3f;
+		private const float HIDE_TIME_SECONDS = 1f;
+		private const float APPEAR_TIME_SECONDS = 3f;
 		private float timeCounter;
 		private bool hiding;
 		private bool animationInProgress;
@@ -27,7 +27,7 @@ namespace Resources.Scripts.StartQuest
 			try
 			{
 				textObj = GameObject.Find("StartingText").GetComponent<TextMeshProUGUI>();
-				timeCounter = HIDE_TIME_MS;
+				timeCounter = HIDE_TIME_SECONDS;
 				hiding = false;
 				animationInProgress = true;
 			}
@@ -45,7 +45,7 @@ namespace Resources.Scripts.StartQuest
 			{
 				return;
 			}
-			timeCounter = HIDE_TIME_MS;
+			timeCounter = HIDE_TIME_SECONDS;
 			hiding = true;
 			animationInProgress = true;
 		}
@@ -75,7 +75,7 @@ namespace Resources.Scripts.StartQuest
 				if (timeCounter > 0)
 				{
 					// Alpha falls linearly from 1 to 0 over the hide time.
-					var value = (timeCounter / HIDE_TIME_MS);
+					var value = (timeCounter / HIDE_TIME_SECONDS);
 					textObj.color = changeAlpfa(Color.white, value);
 				}
 				else
@@ -100,10 +100,10 @@ namespace Resources.Scripts.StartQuest
 			else
 			{
 				timeCounter += Time.deltaTime;
-				if (timeCounter < APPEAR_TIME_MS)
+				if (timeCounter < APPEAR_TIME_SECONDS)
 				{
 					// Fades in over three seconds, e.g. alpha 0.5 at 1.5 seconds.
-					var value = (timeCounter / APPEAR_TIME_MS);
+					var value = (timeCounter / APPEAR_TIME_SECONDS);
 					textObj.color = changeAlpfa(Color.white, value);
 				}
 				else

@@ -302,16 +302,16 @@ namespace Assets.Resources.Scripts.Controls
             if (image != DialogBoxImageEnum.EMPTY)
             {
                 buttonYesImage.SetActive(true);
-                String sprite = String.Empty;
+                String spritePath = String.Empty;
                 switch (image)
                 {
-                    case DialogBoxImageEnum.INK: sprite = "Images/Interface/MainScreen/StatsPanel/Inc"; break;
-                    case DialogBoxImageEnum.MONEY: sprite = "Images/Interface/Shop/Money"; break;
-                    case DialogBoxImageEnum.TIME: sprite = "Images/Interface/Shop/clock_progress"; break;
+                    case DialogBoxImageEnum.INK: spritePath = "Images/Interface/MainScreen/StatsPanel/Inc"; break;
+                    case DialogBoxImageEnum.MONEY: spritePath = "Images/Interface/Shop/Money"; break;
+                    case DialogBoxImageEnum.TIME: spritePath = "Images/Interface/Shop/clock_progress"; break;
                 }
                 // An image value with no case leaves the path empty, and the sprite that loads
                 // from it is not checked.
-                buttonYesImage.GetComponent<Image>().sprite = UnityEngine.Resources.Load<Sprite>(sprite);
+                buttonYesImage.GetComponent<Image>().sprite = UnityEngine.Resources.Load<Sprite>(spritePath);
             }
             else
             {

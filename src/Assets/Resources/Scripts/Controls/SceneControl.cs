@@ -133,8 +133,8 @@ namespace Assets.Resources.Scripts.Controls {
         /// </summary>
         public static List<ChangedItemObj> getItemListCopy() {
             List<ChangedItemObj> copy = new List<ChangedItemObj>();
-            foreach (ChangedItemObj obj in _changedItemsList) {
-                copy.Add(new ChangedItemObj(obj));
+            foreach (ChangedItemObj item in _changedItemsList) {
+                copy.Add(new ChangedItemObj(item));
             }
 
             return copy;
@@ -146,15 +146,15 @@ namespace Assets.Resources.Scripts.Controls {
         /// </summary>
         public static void setItemList(List<ChangedItemObj> itemsList) {
             _changedItemsList = new List<ChangedItemObj>();
-            foreach (ChangedItemObj obj in itemsList) {
-                _changedItemsList.Add(new ChangedItemObj(obj));
+            foreach (ChangedItemObj item in itemsList) {
+                _changedItemsList.Add(new ChangedItemObj(item));
             }
         }
 
         public static void setItemsObjList(List<ItemObj> itemsList) {
             _itemsObjList = new List<ItemObj>();
-            foreach (ItemObj obj in itemsList) {
-                _itemsObjList.Add(new ItemObj(obj));
+            foreach (ItemObj item in itemsList) {
+                _itemsObjList.Add(new ItemObj(item));
             }
         }
 

@@ -31,7 +31,7 @@ namespace Assets.Resources.Scripts.GameObjects
         {
             this.name = name;
             this.score = score;
-            imageName = ScenarioStaticData.getScearionImage(name);
+            imageName = ScenarioStaticData.getScenarioImage(name);
             author = ScenarioStaticData.getAuthor(name);
             quests = new List<Quest>();
         }
@@ -175,20 +175,20 @@ namespace Assets.Resources.Scripts.GameObjects
             image.sprite =
                UnityEngine.Resources.Load<Sprite>("Images/Interface/MainScreen/ScenarioBackgrounds/" + imageName);
             var nameObject = GameObject.Find("ScenarioName");
-            var text1 = nameObject.GetComponent<Text>();
+            var nameText = nameObject.GetComponent<Text>();
             // This one scenario name gets an extra in-development line on screen.
-            text1.text = name != "КАПИТАН КЛАРК" ? name : name + "\n(в разработке)";
-            var author = GameObject.Find("AutorName");
-            var text2 = author.GetComponent<Text>();
-            text2.text = string.Format("автор: {0}", this.author);
-            var but = background.GetComponent<Button>();
+            nameText.text = name != "КАПИТАН КЛАРК" ? name : name + "\n(в разработке)";
+            var authorObject = GameObject.Find("AutorName");
+            var authorText = authorObject.GetComponent<Text>();
+            authorText.text = string.Format("автор: {0}", this.author);
+            var backgroundButton = background.GetComponent<Button>();
             updateScore();
             // Unavailable scenarios are tinted, made non-clickable, and have their info button
             // disabled; music plays only for available ones.
             if (!ScenarioStaticData.isScenarioAvailable(name))
             {
                 image.color = COOMING_SOON_COLOR;
-                but.interactable = false;
+                backgroundButton.interactable = false;
                 InterfaceControl.setComingSoonVisiability(true);
                 PanelInfo.hideScenarioInfo();
                 InterfaceControl.setButtonInfoInteractivity(false);
@@ -196,7 +196,7 @@ namespace Assets.Resources.Scripts.GameObjects
             else
             {
                 image.color = Color.white;
-                but.interactable = true;
+                backgroundButton.interactable = true;
                 InterfaceControl.setComingSoonVisiability(false);
                 MusicControl.playMusic(ScenarioStaticData.getMusic(name));
                 // load is passed as the action to run when the player opens the scenario from the

@@ -203,7 +203,7 @@ namespace Assets.Resources.Scripts.Sources
         /// <summary>
         /// An empty string is returned for an unknown title, so the description box ends up blank.
         /// </summary>
-        public static string getScearionDescription(string scenario)
+        public static string getScenarioDescription(string scenario)
         {
             try
             {
@@ -220,7 +220,7 @@ namespace Assets.Resources.Scripts.Sources
         /// An empty name is returned for an unknown title, so the caller's resource path ends at
         /// the folder itself.
         /// </summary>
-        public static string getScearionImage(string scenario)
+        public static string getScenarioImage(string scenario)
         {
             try
             {

@@ -167,11 +167,10 @@ namespace Assets.Resources.Scripts.GameObjects.InterfaceObjects
                             }
                             else
                             {
-                                int eventId = 11;
-                                var dict = new Dictionary<string, string>();
-                                dict.Add("name", scenarioName);
-                                dict.Add("cost", cost.ToString());
-                                AnalyticsClient.sendEvent((EventEnum)eventId, dict);
+                                var eventData = new Dictionary<string, string>();
+                                eventData.Add("name", scenarioName);
+                                eventData.Add("cost", cost.ToString());
+                                AnalyticsClient.sendEvent(EventEnum.SCENARIO_PURCHASE, eventData);
 
                                 // The purchase is saved under the scenario name as the key;
                                 // updateButton reads the same key to treat the story as bought.
@@ -209,8 +208,8 @@ namespace Assets.Resources.Scripts.GameObjects.InterfaceObjects
                 }
                 else
                 {
-                    bool isupgraded = SaveLoader.getPlayerPrefBool(scenarioName);
-                    if (isupgraded)
+                    bool isBought = SaveLoader.getPlayerPrefBool(scenarioName);
+                    if (isBought)
                     {
                         makeButtonFreeAccess(scenarioName); // История куплена
                     }
@@ -239,7 +238,7 @@ namespace Assets.Resources.Scripts.GameObjects.InterfaceObjects
                     return;
                 }
 
-                string description = ScenarioStaticData.getScearionDescription(scenarioName);
+                string description = ScenarioStaticData.getScenarioDescription(scenarioName);
                 textInfo.text = description;
             }
             catch (Exception ex)

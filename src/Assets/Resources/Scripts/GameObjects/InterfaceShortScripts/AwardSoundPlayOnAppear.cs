@@ -15,7 +15,7 @@ namespace Assets.Resources.Scripts.GameObjects.InterfaceShortScripts
             {
                 // A new AudioSource is added on each start, with volume taken from the effects
                 // setting.
-                AudioSource audio = gameObject.AddComponent<AudioSource>() as AudioSource;
+                AudioSource audio = gameObject.AddComponent<AudioSource>();
                 audio.volume = FindObjectOfType<MusicControl>().getEffectsVolume();
                 audio.clip = UnityEngine.Resources.Load<AudioClip>(AWARD_SOUND_PATH);
                 audio.Play();

@@ -38,14 +38,14 @@ namespace Assets.Resources.Scripts.GameObjects.InterfaceShortScripts
         /// <summary>
         /// Чернил достигло предельного значения
         /// </summary>
-        /// <param name="flag">Флаг: Достигнут/не достигнут предел чернил</param>
-        public static void inksReachedLimit(bool flag)
+        /// <param name="reached">Флаг: Достигнут/не достигнут предел чернил</param>
+        public static void inksReachedLimit(bool reached)
         {
             try
             {
-                limitReached = flag;
+                limitReached = reached;
 
-                if (flag)
+                if (reached)
                 {
                     // At the limit the countdown resets to the full reload time and the text is
                     // cleared; text must already be set by Start.

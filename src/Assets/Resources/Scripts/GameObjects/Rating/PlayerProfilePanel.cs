@@ -118,21 +118,21 @@ namespace Assets.Resources.Scripts.GameObjects.Rating {
 			Transform root = instance.transform.Find("Panel/PlayersParent");
 			// Destroy is deferred until the end of the frame, so removed stat rows stay children
 			// during this call while new ones are added.
-			foreach (Transform children in root.transform) {
-				Destroy(children.gameObject);
+			foreach (Transform child in root.transform) {
+				Destroy(child.gameObject);
 			}
 			// Null stats leave an empty list, with the old rows still cleared.
 			if (stats != null) {
 				foreach (PlayerStat stat in stats) {
-					GameObject newObj = Object.Instantiate(UnityEngine.Resources.Load("Prefabs/PlayerStat"), Vector3.zero, Quaternion.identity) as GameObject;
-					newObj.transform.SetParent(root.transform);
-					RectTransform t = newObj.GetComponent<RectTransform>();
+					GameObject statRow = Object.Instantiate(UnityEngine.Resources.Load("Prefabs/PlayerStat"), Vector3.zero, Quaternion.identity) as GameObject;
+					statRow.transform.SetParent(root.transform);
+					RectTransform t = statRow.GetComponent<RectTransform>();
 					t.anchoredPosition3D = Vector3.zero;
 					t.localScale = Vector3.one;
-					Text header = newObj.transform.Find("Name").gameObject.GetComponent<Text>();
-					header.text = stat.name;
-					Text text = newObj.transform.Find("Value").gameObject.GetComponent<Text>();
-					text.text = stat.value;
+					Text nameText = statRow.transform.Find("Name").gameObject.GetComponent<Text>();
+					nameText.text = stat.name;
+					Text valueText = statRow.transform.Find("Value").gameObject.GetComponent<Text>();
+					valueText.text = stat.value;
 				}
 			}
 		}

@@ -71,31 +71,31 @@ namespace Assets.Resources.Scripts.GameObjects.Rating
             }
         }
 
-        public void requestInfo(int num)
+        public void requestInfo(int direction)
         {
             try
             {
                 // Throws on non-numeric text, which the catch below only logs. Zero means no page
                 // is known yet, so the navigation buttons do nothing.
-                var number = Convert.ToInt32(pageNumberInputField.text);
-                if (number == 0) return;
-                // num selects the move: -1 previous, 1 next, 0 first, -2 last. Only the field text
+                var page = Convert.ToInt32(pageNumberInputField.text);
+                if (page == 0) return;
+                // direction selects the move: -1 previous, 1 next, 0 first, -2 last. Only the field text
                 // changes here; the request is made when playerChangedPage fires.
-                switch (num)
+                switch (direction)
                 {
                     case -1:
-                        if (number != 1) pageNumberInputField.text = Convert.ToString(number - 1);
+                        if (page != 1) pageNumberInputField.text = Convert.ToString(page - 1);
                         break;
                     case 1:
                         // totalPage is -1 until the first response, so before that "next" is never
                         // blocked.
-                        if (number != totalPage) pageNumberInputField.text = Convert.ToString(number + 1);
+                        if (page != totalPage) pageNumberInputField.text = Convert.ToString(page + 1);
                         break;
                     case 0:
-                        if (number != 1) pageNumberInputField.text = "1";
+                        if (page != 1) pageNumberInputField.text = "1";
                         break;
                     case -2:
-                        if (number != totalPage) pageNumberInputField.text = Convert.ToString(totalPage);
+                        if (page != totalPage) pageNumberInputField.text = Convert.ToString(totalPage);
                         break;
                 }
             }

@@ -43,8 +43,8 @@ namespace Assets.Resources.Scripts.GameObjects.Rating.RateUsWindow
 
         private static void setTitle(GameObject instance, string title)
         {
-            var button = instance.transform.Find("Panel/Title").gameObject.GetComponent<Text>();
-            button.text = title;
+            var titleText = instance.transform.Find("Panel/Title").gameObject.GetComponent<Text>();
+            titleText.text = title;
         }
 
         private static void setOkButton(GameObject instance, Action<int> callBack)
