@@ -67,9 +67,9 @@ namespace CompleteProject
 		{
 			try
 			{
-				string price = m_StoreController.products.WithID(item.ToString()).metadata.isoCurrencyCode;
+				string currencyCode = m_StoreController.products.WithID(item.ToString()).metadata.isoCurrencyCode;
 				// BYN also shows "₽". Unlisted codes are shown as the raw ISO code, e.g. "GBP".
-				switch(price)
+				switch(currencyCode)
 				{
 				case "RUB": return "₽";
 				case "BYN": return "₽";
@@ -77,7 +77,7 @@ namespace CompleteProject
 				case "EUR": return "€";
 				case "PLN": return "zł";
                 case "UAH": return "₴";
-				default: return price;
+				default: return currencyCode;
 				}
 			}
 			catch (Exception e)
@@ -276,27 +276,24 @@ namespace CompleteProject
 		/// is ShopScene or QuestScene. In any other scene the flag and the analytics event still
 		/// happen, but nothing is credited.
 		/// </summary>
-		void giveMoney(int num)
+		void giveMoney(int amount)
 		{
 			SaveLoader.savePlayerPref(PrefsEnum.PURCHASING_PLAYER, true);
 			if (SceneControl.pausingScene == TScenes.ShopScene)
 			{
-				AwardControl.awardPlayer("Shop", "Приятной игры! Ваша поддержка очень важна для нас.", num);
+				AwardControl.awardPlayer("Shop", "Приятной игры! Ваша поддержка очень важна для нас.", amount);
 				ShopControl.updateMoneyText();
 
 			}
 			else if (SceneControl.pausingScene == TScenes.QuestScene)
 			{
-				GameControl.addMoney(num);
+				GameControl.addMoney(amount);
 				MQR.instance.showContinueQuestOffer(false);
 			}
-			// The event is chosen by its integer position in EventEnum, so reordering EventEnum
-			// changes which event is sent.
-			int eventNameInd = 9;
 			Dictionary<string, string> parameters = new Dictionary<string, string>();
 			// "number" carries the amount credited, e.g. "300" for money2.
-			parameters.Add("number",num.ToString());
-			AnalyticsClient.sendEvent((EventEnum)eventNameInd, parameters);
+			parameters.Add("number",amount.ToString());
+			AnalyticsClient.sendEvent(EventEnum.IN_APP_PURCHASE, parameters);
 		}
 
 		public PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs args)

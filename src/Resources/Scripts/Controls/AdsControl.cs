@@ -4,6 +4,7 @@ using Assets.Resources.Scripts.GameObjects.Enums;
 using Resources.Scripts.GameObjects.InterfaceShortScripts;
 using Assets.Resources.Scripts.Controls;
 using Assets.Resources.Scripts.SaveLoad;
+using Assets.Resources.Scripts.Sources;
 using Assets.Resources.Scripts.Utils;
 using UnityEngine;
 using UnityEngine.Events;
@@ -28,12 +29,12 @@ namespace Resources.Scripts.Controls {
             // Whole seconds since the last rewarded ad, compared against 1800 seconds (30
             // minutes).
             int delta = Mathf.FloorToInt(HelpingUtil.doubleToFloat((DateTime.Now - lastAd).TotalSeconds));
-            if (delta >= 1800) {
+            if (delta >= Settings.REWARDED_AD_RELOAD_TIME) {
                 return true;
             }
             if (showInfoMessage) {
                 // Remaining wait time. For example, delta 1500 shows "05 мин 00 сек".
-                TimeSpan time = TimeSpan.FromSeconds(1800 - delta);
+                TimeSpan time = TimeSpan.FromSeconds(Settings.REWARDED_AD_RELOAD_TIME - delta);
                 MessageControl.showMessage("Рекламу можно будет посмотреть через:\n"
                                            + $"{time.Minutes:D2} мин {time.Seconds:D2} сек");
             }
@@ -67,7 +68,7 @@ namespace Resources.Scripts.Controls {
         /// </summary>
         private static bool timeToAd() {
             int counter = SaveLoader.getPlayerPrefInt(PrefsEnum.ADS_COUNTER.ToString());
-            if (counter < 5) {
+            if (counter < Settings.SHOW_ADD_AFTER) {
                 counter++;
                 SaveLoader.savePlayerPref(PrefsEnum.ADS_COUNTER.ToString(), counter);
                 return false;
@@ -112,7 +113,7 @@ namespace Resources.Scripts.Controls {
             // After the counter threshold, a long ad plays on every second quest start. adNumber
             // is reset only by the long ad's callbacks.
             adNumber++;
-            if (adNumber >= 2) {
+            if (adNumber >= Settings.SHOW_FULL_AD_COUNTER) {
                 showLongAd(questName, author);
             }
         }

@@ -485,8 +485,7 @@ namespace Assets.Resources.Scripts.SaveLoad
             FileStream file = File.Open(path, FileMode.Open);
             try
             {
-                GameDataFrom213 gameData = (GameDataFrom213)bf.Deserialize(file);
-                return gameData;
+                return (GameDataFrom213)bf.Deserialize(file);
             }
             catch (Exception ex)
             {
@@ -510,8 +509,7 @@ namespace Assets.Resources.Scripts.SaveLoad
             FileStream file = File.Open(path, FileMode.Open);
             try
             {
-                GameData gameData = (GameData)bf.Deserialize(file);
-                return gameData;
+                return (GameData)bf.Deserialize(file);
             }
             catch (Exception ex)
             {
@@ -573,7 +571,7 @@ namespace Assets.Resources.Scripts.SaveLoad
             }
 
             // Объект с данными, которые мы будем сохранять, пишется сначала в память: файл перезаписывается, только когда данные собраны
-            MemoryStream file = new MemoryStream();
+            MemoryStream stream = new MemoryStream();
             try
             {
                 int timer = (int)Mathf.Ceil(Timer.getSecondsLeft());
@@ -607,8 +605,8 @@ namespace Assets.Resources.Scripts.SaveLoad
 
                 // Формат файла
                 BinaryFormatter bf = new BinaryFormatter();
-                bf.Serialize(file, gameData);
-                File.WriteAllBytes(Application.persistentDataPath + Path.DirectorySeparatorChar + FILE_NAME, file.ToArray());
+                bf.Serialize(stream, gameData);
+                File.WriteAllBytes(Application.persistentDataPath + Path.DirectorySeparatorChar + FILE_NAME, stream.ToArray());
             }
             catch(Exception e)
             {
@@ -620,7 +618,7 @@ namespace Assets.Resources.Scripts.SaveLoad
             }
             finally
             {
-                file.Close();
+                stream.Close();
             }
         }
     }

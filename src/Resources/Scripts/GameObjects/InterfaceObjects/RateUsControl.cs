@@ -98,15 +98,14 @@ namespace Resources.Scripts.GameObjects.InterfaceObjects
         {
             try
             {
-                Button rateButton = instance.transform.Find("Panel/PanelButtons/ButtonNo/Text").gameObject.GetComponent<Button>();
-                rateButton.onClick.AddListener(delegate
+                Button neverButton = instance.transform.Find("Panel/PanelButtons/ButtonNo/Text").gameObject.GetComponent<Button>();
+                neverButton.onClick.AddListener(delegate
                 {
                     SaveLoader.savePlayerPref(PrefsEnum.PLAYER_ALREADY_RATE, true);
 
-                    int eventId = 19;
-                    var dict = new Dictionary<string, string>();
-                    dict.Add("action", "never");
-                    AnalyticsClient.sendEvent((EventEnum)eventId, dict);
+                    var eventData = new Dictionary<string, string>();
+                    eventData.Add("action", "never");
+                    AnalyticsClient.sendEvent(EventEnum.rate_us, eventData);
 
                     dispose();
                 });
@@ -132,10 +131,9 @@ namespace Resources.Scripts.GameObjects.InterfaceObjects
                     // when the award appears.
                     AwardControl.awardPlayer(parent, "Спасибо за Ваш отзыв, он очень важен для нас!", 30);
 
-                    int eventId = 19;
-                    var dict = new Dictionary<string, string>();
-                    dict.Add("action", "rated");
-                    AnalyticsClient.sendEvent((EventEnum)eventId, dict);
+                    var eventData = new Dictionary<string, string>();
+                    eventData.Add("action", "rated");
+                    AnalyticsClient.sendEvent(EventEnum.rate_us, eventData);
                 });
             }
             catch (Exception ex)

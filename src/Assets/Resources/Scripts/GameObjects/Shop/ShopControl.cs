@@ -190,15 +190,15 @@ namespace Assets.Resources.Scripts.GameObjects.Shop
                 case 1:
                     // Bottle size runs from 5 to 20, so upgrades run 0..15. For example, a bottle
                     // of 12 reads "7 of 15".
-                    int num = Settings.inkBottleNum - 5;
+                    int bottleUpgrades = Settings.inkBottleNum - Settings.MIN_INK_BOTTLE_NUM;
                     int max = 15;
-                    MessageControl.showMessage("Вы прокачали размер колбы с чернилами на\n" + num +
+                    MessageControl.showMessage("Вы прокачали размер колбы с чернилами на\n" + bottleUpgrades +
                                                " из " + max + "\nТекущий размер колбы: " + Settings.inkBottleNum);
                     break;
                 case 2:
                     // Recharge time runs from 7200 s down to 1800 s, a 90-minute span. For
                     // example, 5400 s reads "30 of 90", with 90 minutes per refill.
-                    int timeRedused = Mathf.CeilToInt((7200 - Settings.inkReloadTimeSeconds) / 60f);
+                    int timeRedused = Mathf.CeilToInt((Settings.MAX_INK_RELOAD_TIME_SECONDS - Settings.inkReloadTimeSeconds) / 60f);
                     int maxValue = Mathf.CeilToInt(90f);
                     int currentTime = Mathf.FloorToInt((float) Settings.inkReloadTimeSeconds / 60);
                     MessageControl.showMessage("Вы прокачали время перезарядки чернил на\n" +
@@ -229,10 +229,10 @@ namespace Assets.Resources.Scripts.GameObjects.Shop
         {
             SaveLoader.savePlayerPref(PrefsEnum.ADD_BLOCK.ToString(), true);
             Settings.adBlocked = true;
-            Settings.inkReloadTimeSeconds = 1800;
-            SaveLoader.savePlayerPref(PrefsEnum.TIME_RELOAD.ToString(), 1800);
-            Settings.inkBottleNum = 20;
-            SaveLoader.savePlayerPref(PrefsEnum.BOTTLE_SIZE.ToString(), 20);
+            Settings.inkReloadTimeSeconds = Settings.MIN_INK_RELOAD_TIME_SECONDS;
+            SaveLoader.savePlayerPref(PrefsEnum.TIME_RELOAD.ToString(), Settings.MIN_INK_RELOAD_TIME_SECONDS);
+            Settings.inkBottleNum = Settings.MAX_INK_BOTTLE_NUM;
+            SaveLoader.savePlayerPref(PrefsEnum.BOTTLE_SIZE.ToString(), Settings.MAX_INK_BOTTLE_NUM);
             if (GameControl.getInk() < 20)
             {
                 GameControl.addInk(20, false);
@@ -252,9 +252,9 @@ namespace Assets.Resources.Scripts.GameObjects.Shop
             }
         }
 
-        private void inkBought(int num)
+        private void inkBought(int inkCount)
         {
-            GameControl.addInk(num, true);
+            GameControl.addInk(inkCount, true);
         }
 
         private void updateTimeProgressImage()
@@ -263,7 +263,7 @@ namespace Assets.Resources.Scripts.GameObjects.Shop
             {
                 // Fill runs 0..1 over the 7200→1800 s range. For example, 3600 s gives
                 // (7200-3600)/5400 ≈ 0.67.
-                imgTimeProgress.fillAmount = (7200 - Settings.inkReloadTimeSeconds) / 5400f;
+                imgTimeProgress.fillAmount = (Settings.MAX_INK_RELOAD_TIME_SECONDS - Settings.inkReloadTimeSeconds) / 5400f;
             }
         }
 
@@ -271,22 +271,22 @@ namespace Assets.Resources.Scripts.GameObjects.Shop
         {
             // Fill runs 0..1 over bottle sizes 5..20. For example, a bottle of 11 gives 0.4.
             if (imgBottleProgress != null)
-                imgBottleProgress.fillAmount = (Settings.inkBottleNum - 5) / 15f;
+                imgBottleProgress.fillAmount = (Settings.inkBottleNum - Settings.MIN_INK_BOTTLE_NUM) / 15f;
         }
 
-        private void timeCutBought(int num)
+        private void timeCutBought(int seconds)
         {
             // The recharge time already counting down is cut by the same number of seconds, so the
             // purchase takes effect right away.
-            Settings.inkReloadTimeSeconds -= num;
+            Settings.inkReloadTimeSeconds -= seconds;
             updateTimeProgressImage();
             SaveLoader.savePlayerPref(PrefsEnum.TIME_RELOAD.ToString(), Settings.inkReloadTimeSeconds);
-            InterfaceShortScripts.Timer.setSecondsLeft(InterfaceShortScripts.Timer.getSecondsLeft() - num);
+            InterfaceShortScripts.Timer.setSecondsLeft(InterfaceShortScripts.Timer.getSecondsLeft() - seconds);
         }
 
-        private void bottleExpandBought(int num)
+        private void bottleExpandBought(int slots)
         {
-            Settings.inkBottleNum += num;
+            Settings.inkBottleNum += slots;
             updateInkBottleProgressImage();
             SaveLoader.savePlayerPref(PrefsEnum.BOTTLE_SIZE.ToString(), Settings.inkBottleNum);
             // The bottle grows, so the timer's "at limit" state has to be worked out again from
@@ -352,14 +352,14 @@ namespace Assets.Resources.Scripts.GameObjects.Shop
         {
             // Keeps the bottle at no more than 20. For example, a bottle of 18 can take +2 but not
             // +3.
-            return 20 >= Settings.inkBottleNum + number;
+            return Settings.MAX_INK_BOTTLE_NUM >= Settings.inkBottleNum + number;
         }
 
         private bool canCutTimeOn(int number)
         {
             // Keeps the recharge time at no less than 1800 s. For example, at 2000 s a 120 s cut
             // is allowed but a 240 s cut is not.
-            return 1800 <= Settings.inkReloadTimeSeconds - number;
+            return Settings.MIN_INK_RELOAD_TIME_SECONDS <= Settings.inkReloadTimeSeconds - number;
         }
 
         public static void updateMoneyText()

@@ -79,13 +79,13 @@ namespace Assets.Resources.Scripts.GameObjects.Shop.Items
         private void setText(string mainText, string descrText)
         {
             //первый текст
-            var text1 =
+            var mainTextLabel =
                 instance.transform.Find("MainText").gameObject.GetComponent<Text>();
-            text1.text = mainText;
+            mainTextLabel.text = mainText;
             //второй текст
-            var text2 =
+            var secondaryTextLabel =
                 instance.transform.Find("SecondaryText").gameObject.GetComponent<Text>();
-            text2.text = descrText;
+            secondaryTextLabel.text = descrText;
         }
     }
 }

@@ -13,31 +13,31 @@ namespace Assets.Resources.Scripts.GameObjects.Shop.Items
     /// </summary>
     public class GameItem : BaseItem
     {
-        private readonly GameItems value;
+        private readonly GameItems itemName;
         private readonly string description;
 
-        public GameItem(string mainText, string secondaryText, string description, int cost, GameItems value,
+        public GameItem(string mainText, string secondaryText, string description, int cost, GameItems itemName,
             Func<int, bool> checking, Action<int> buyAction, int changingValue, Sprite butSprite)
             : base(mainText, secondaryText, cost, buyAction, checking, changingValue, butSprite)
         {
-            this.value = value;
+            this.itemName = itemName;
             this.description = description;
         }
 
         public GameItems getItemName()
         {
-            return value;
+            return itemName;
         }
 
         protected override void setItemImage()
         {
             var image = instance.transform.Find("Image").gameObject.GetComponent<Image>();
-            image.sprite = UnityEngine.Resources.Load<Sprite>("Images/Interface/Shop/ItemsImages/" + value);
+            image.sprite = UnityEngine.Resources.Load<Sprite>("Images/Interface/Shop/ItemsImages/" + itemName);
         }
 
         private DialogBoxImageEnum getImageType()
         {
-            switch (value)
+            switch (itemName)
             {
                 case GameItems.AdWatch:
                     return DialogBoxImageEnum.MONEY;
@@ -61,10 +61,10 @@ namespace Assets.Resources.Scripts.GameObjects.Shop.Items
             //устанаввливаем спрайт фона
             image.sprite = butSprite;
             //достаем надпись, отображающую цену
-            var imageText = instance.transform.Find("BuyButton/Text").gameObject.GetComponent<Text>();
+            var costLabel = instance.transform.Find("BuyButton/Text").gameObject.GetComponent<Text>();
             //устанавливаем стоимость
-            imageText.text = cost == 0 ? "FREE" : Convert.ToString(cost);
-            imageText.color = new Color(0.31f, 0.1f, 0.01f, 1f);
+            costLabel.text = cost == 0 ? "FREE" : Convert.ToString(cost);
+            costLabel.color = new Color(0.31f, 0.1f, 0.01f, 1f);
         }
 
         /// <summary>
@@ -96,7 +96,7 @@ namespace Assets.Resources.Scripts.GameObjects.Shop.Items
                 // updated.
                 parent.recheckItemConditions();
                 var eventData = new Dictionary<string, string>();
-                eventData.Add("item", value.ToString());
+                eventData.Add("item", itemName.ToString());
                 eventData.Add("money", cost.ToString());
                 AnalyticsClient.sendEvent(EventEnum.SHOPPING, eventData);
             }
